@@ -1,0 +1,27 @@
+using Quadalor_Common;
+using Quadalor_Common.Expands;
+using Quadalor_Common.Util;
+using Quadalor_Styles.Resources.Styles.Components;
+using Quadalor_Styles.Views.Presentations.Windows;
+using TortaZa.Common;
+using TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask.PublishingIndustry;
+using TortaZa.Services;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace TortaZa.Views.Presentations.Page.TaskPanel.ProofTask.PublishingIndustry
+{
+    /// <summary>
+    /// ChapterView.xaml 的交互逻辑
+    /// </summary>
+    public partial class ChapterView : UserControl
+    {
+        /// <summary>
+        /// Builds only the tree view from the XAML; the chapter tree is populated through binding.
+        /// </summary>
+        public ChapterView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Windows;
+using System.Windows.Controls;
+using Quadalor_Common;
+using Quadalor_Common.Expands;
+using Quadalor_Common.Util;
+using Quadalor_Styles.Resources.Styles.Components;
+using Quadalor_Styles.Views.Presentations.Windows;
+using TortaZa.Common;
+using TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask.PublishingIndustry;
+
+namespace TortaZa.Views.Presentations.Page.TaskPanel.ProofTask.PublishingIndustry
+{
+    /// <summary>
+    /// ChartView.xaml 的交互逻辑
+    /// </summary>
+    public partial class ChartView : UserControl
+    {
+        /// <summary>
+        /// Builds only the filter combo box and content grid from the XAML; the data comes through
+        /// binding.
+        /// </summary>
+        public ChartView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Wired from the XAML Loaded attribute, so it must keep this name even though its body is
+        /// empty.
+        /// </summary>
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+        }
+    }
+}
