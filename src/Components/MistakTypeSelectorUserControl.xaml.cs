@@ -1,11 +1,8 @@
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
-using Quadalor_Common.Common.Net.Http;
 using Quadalor_Styles.Views.Presentations.Windows;
 using TortaZa.Helpers;
-using TortaZa.ViewModels.Presentations.Components;
-using TortaZa.ViewModels.Presentations.Modal;
 using TortaZa.ViewModels.Presentations.Page.Account;
 
 namespace TortaZa.Views.Presentations.Components

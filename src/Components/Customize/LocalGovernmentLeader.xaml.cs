@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TortaZa.ViewModels.Presentations.Components.Customize;
 
 namespace TortaZa.Views.Presentations.Components.Customize
 {

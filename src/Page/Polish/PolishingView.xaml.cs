@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Quadalor_Styles.Views.Presentations.Windows;
-using TortaZa.Services;
 using TortaZa.ViewModels.Presentations.Page.Polish;
 using TortaZa.Views.Presentations.Page.TaskPanel.ProofTask;
 

@@ -1,8 +1,5 @@
 using System.Windows.Controls;
 using Quadalor_Styles.Views.Presentations.Windows;
-using TortaZa.Common;
-using TortaZa.Definitions;
-using TortaZa.Services;
 using TortaZa.ViewModels.Presentations.Page.Sys;
 
 namespace TortaZa.Views.Presentations.Page.Sys

@@ -4,9 +4,6 @@ using Quadalor_Common;
 using Quadalor_Common.Definitions;
 using Quadalor_Common.Util;
 using Quadalor_Styles.Views.Presentations.Windows;
-using TortaZa.Common;
-using TortaZa.Definitions;
-using TortaZa.Services;
 using TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask;
 
 namespace TortaZa.Views.Presentations.Page.TaskPanel.ProofTask

@@ -14,7 +14,6 @@ using Quadalor_Common.Models.Corrections.CorrectionMistakes;
 using Quadalor_Common.Models.Services.Entities.Correction;
 using Quadalor_Common.Util;
 using Quadalor_Styles.Models;
-using Quadalor_Styles.Models.Mistakes;
 using TortaZa.Model.Corrections;
 using TortaZa.ViewModels.Presentations.Page.Correct;
 using TortaZa.ViewModels.Presentations.Page.Polish;
@@ -1174,9 +1173,9 @@ namespace TortaZa.Model.HostApplications
                 foreach (Footnote item in CurrentDocument.Footnotes)
                 {
                     IsTaskCancled(cancellationToken);
-                    var articleRange = item.Range;
+                    var noteArticleRange = item.Range;
                     var noteRange = item.Reference;
-                    if (!selectionIsAll && (articleRange.Start < CurrentDocument.ActiveWindow.Selection.Start || articleRange.End > CurrentDocument.ActiveWindow.Selection.End))
+                    if (!selectionIsAll && (noteArticleRange.Start < CurrentDocument.ActiveWindow.Selection.Start || noteArticleRange.End > CurrentDocument.ActiveWindow.Selection.End))
                     {
                         continue;
                     }
@@ -1203,7 +1202,7 @@ namespace TortaZa.Model.HostApplications
                         }
                         index++;
                     }
-                    var note = GetNote(articleRange, noteRange, currentDocument.Footnotes.NumberStyle, item.Index, NoteTypes.Footnote, index);
+                    var note = GetNote(noteArticleRange, noteRange, currentDocument.Footnotes.NumberStyle, item.Index, NoteTypes.Footnote, index);
                     oFootnotes.Add(note);
                 }
                 // Endnotes reuse index without resetting it.
@@ -1211,9 +1210,9 @@ namespace TortaZa.Model.HostApplications
                 foreach (Endnote item in CurrentDocument.Endnotes)
                 {
                     IsTaskCancled(cancellationToken);
-                    var articleRange = item.Range;
+                    var noteArticleRange = item.Range;
                     var noteRange = item.Reference;
-                    if (!selectionIsAll && (articleRange.Start < CurrentDocument.ActiveWindow.Selection.Start || articleRange.End > CurrentDocument.ActiveWindow.Selection.End))
+                    if (!selectionIsAll && (noteArticleRange.Start < CurrentDocument.ActiveWindow.Selection.Start || noteArticleRange.End > CurrentDocument.ActiveWindow.Selection.End))
                     {
                         continue;
                     }
@@ -1237,7 +1236,7 @@ namespace TortaZa.Model.HostApplications
                         }
                         index++;
                     }
-                    var note = GetNote(articleRange, noteRange, currentDocument.Endnotes.NumberStyle, item.Index, NoteTypes.Endnote, index);
+                    var note = GetNote(noteArticleRange, noteRange, currentDocument.Endnotes.NumberStyle, item.Index, NoteTypes.Endnote, index);
                     oEndnotes.Add(note);
                 }
                 pageIndex = 1;

@@ -1,9 +1,7 @@
 using Quadalor_Common;
-using Quadalor_Common.Expands;
 using Quadalor_Common.Util;
 using Quadalor_Styles.Resources.Styles.Components;
 using Quadalor_Styles.Views.Presentations.Windows;
-using TortaZa.Common;
 using TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask.PublishingIndustry;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,0 +1,46 @@
+using Quadalor_Common.Core;
+using Quadalor_Common.Definitions;
+
+namespace Quadalor_Common.Models.Corrections
+{
+    /// <summary>
+    /// A mistake level of the pane with the number of its mistakes.
+    /// </summary>
+    public class CorrectionCategoryModel : NotifyBase
+    {
+        private int itemCount;
+        private bool isChecked;
+
+        public CorrectionCategoryModel(MistakeCategoryTypes categoryId, int itemCount, bool isEnabled, bool isChecked)
+        {
+            CategoryID = categoryId;
+            ItemCount = itemCount;
+            IsEnabled = isEnabled;
+            IsChecked = isChecked;
+        }
+
+        public MistakeCategoryTypes CategoryID { get; }
+
+        public bool IsEnabled { get; }
+
+        public int ItemCount
+        {
+            get => itemCount;
+            set
+            {
+                itemCount = value;
+                NotifyPropertyChanged(nameof(ItemCount));
+            }
+        }
+
+        public bool IsChecked
+        {
+            get => isChecked;
+            set
+            {
+                isChecked = value;
+                NotifyPropertyChanged(nameof(IsChecked));
+            }
+        }
+    }
+}

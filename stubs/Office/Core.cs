@@ -1,0 +1,27 @@
+// Stand-in for the Office core types (Microsoft.Office.Core), which are not served: the enums
+// that the add-in names.
+namespace Microsoft.Office.Core
+{
+    public enum MsoTriState
+    {
+        msoTrue = -1,
+        msoFalse = 0
+    }
+
+    public enum MsoShapeType
+    {
+        msoPicture = 13
+    }
+
+    public enum MsoCTPDockPosition
+    {
+        msoCTPDockPositionLeft = 0,
+        msoCTPDockPositionRight = 2
+    }
+
+    public enum MsoCTPDockPositionRestrict
+    {
+        msoCTPDockPositionRestrictNone = 0,
+        msoCTPDockPositionRestrictNoChange = 1
+    }
+}
