@@ -672,7 +672,9 @@ namespace Microsoft.Office.Interop.Word
 
     public class HeaderFooter
     {
-        public Range Range { get; } = new Document(string.Empty, string.Empty).Content;
+        private Range range;
+
+        public Range Range => range ?? (range = new Document(string.Empty, string.Empty).Content);
     }
 
     public class HeadersFooters

@@ -798,6 +798,7 @@ namespace TortaZa.Model.HostApplications
                 {
                     fragment = App.CorrectionHostFactory.CreateCorrectionFragment();
                     CorrectionRangeAbstract articleCorrectionRange = App.CorrectionHostFactory.CreateCorrectionRange(article_part, ref actuallyindex, -1);
+                    articleCorrectionRange.Characters = characters;
                     // 以\r或\v最后驱动段落生成，此时补全末尾\r
                     upload_part = txtReplaced[i] + "\n";
                     CorrectionRangeAbstract uploadCorrectionRange = App.CorrectionHostFactory.CreateCorrectionRange(upload_part, ref uploadIndex, -1);
@@ -1487,6 +1488,7 @@ namespace TortaZa.Model.HostApplications
                 articleEnd = articleStart;
                 articleStart = characters.Last().Position + 1;
                 CorrectionRangeAbstract articleCorrectionRange = App.CorrectionHostFactory.CreateCorrectionRange(article_part, ref articleEnd, -1);
+                articleCorrectionRange.Characters = characters;
                 // 以\r或\v最后驱动段落生成，此时补全末尾\r
                 upload_part += "\n";
                 CorrectionRangeAbstract uploadCorrectionRange = App.CorrectionHostFactory.CreateCorrectionRange(upload_part, ref uploadIndex, uploadIndex + upload_part.Length);
