@@ -21,6 +21,30 @@ namespace Quadalor_Common.Models.Corrections
 
         public MistakeCategoryTypes CategoryID { get; }
 
+        public string Title
+        {
+            get
+            {
+                switch (CategoryID)
+                {
+                    case MistakeCategoryTypes.HighLevel:
+                        return "高";
+                    case MistakeCategoryTypes.MediumLevel:
+                        return "中";
+                    case MistakeCategoryTypes.LowLevel:
+                        return "低";
+                    case MistakeCategoryTypes.CustomCorrection:
+                        return "自定义";
+                    case MistakeCategoryTypes.RiskLevel:
+                        return "风险";
+                    case MistakeCategoryTypes.Correction:
+                        return "已修改";
+                    default:
+                        return "全部";
+                }
+            }
+        }
+
         public bool IsEnabled { get; }
 
         public int ItemCount
