@@ -27,23 +27,18 @@ namespace TortaZa
         {
             Load += Quadalor_Menu_Load;
             btnShowProof = AddButton("btnShowProof", "打开校对面板", BtnShowProof_Click);
-            AddButton("btnCorrect", "开始校对", (sender, e) => ShowInProof(window => new StartCorrectView(window)));
-            AddButton("btnPolish", "AI润色", (sender, e) => ShowInProof(window => new StartPolishView(window)));
+            AddButton("btnCorrect", "开始校对", BtnCorrect_Click);
+            AddButton("btnPolish", "AI润色", BtnPolish_Click);
             AddButton("btnExportMistake", "导出勘误表", BtnExportMistake_Click);
             AddButton("btnExportReport", "导出报告", BtnExportReport_Click);
-            AddButton("btnLogin", "登录", (sender, e) => ShowPage(window => new UserLoginView(window)));
-            AddButton("btnThesaurus", "自定义词库", (sender, e) => ShowPage(window => new CustomThesaurusView(window)));
-            AddButton("btnTheme", "标记颜色", (sender, e) => ShowPage(window =>
-            {
-                ColorSelectorView view = new ColorSelectorView { ViewModel = new ThemeColorSelectorViewModel() };
-                view.Initialize(window);
-                return view;
-            }));
-            AddButton("btnHistory", "历史记录", (sender, e) => ShowPage(window => new SaveHistoryView(window)));
-            AddButton("btnIndustry", "切换行业", (sender, e) => ShowPage(window => new SwitchIndustriesView(window)));
-            AddButton("btnUpdate", "检查更新", (sender, e) => ShowPage(window => new UpdateAssemblyView(window)));
-            AddButton("btnActivation", "离线激活", (sender, e) => ShowPage(window => new DvdActivationView(window)));
-            AddButton("btnAbout", "关于", (sender, e) => ShowPage(window => new AboutSystemView()));
+            AddButton("btnLogin", "登录", BtnLogin_Click);
+            AddButton("btnThesaurus", "自定义词库", BtnThesaurus_Click);
+            AddButton("btnTheme", "标记颜色", BtnTheme_Click);
+            AddButton("btnHistory", "历史记录", BtnHistory_Click);
+            AddButton("btnIndustry", "切换行业", BtnIndustry_Click);
+            AddButton("btnUpdate", "检查更新", BtnUpdate_Click);
+            AddButton("btnActivation", "离线激活", BtnActivation_Click);
+            AddButton("btnAbout", "关于", BtnAbout_Click);
         }
 
         private RibbonButton AddButton(string name, string label, RibbonControlEventHandler click)
@@ -76,6 +71,34 @@ namespace TortaZa
             DocumentAssembly document = Globals.ThisAddIn.GetActiveDocumentAssembly();
             document?.ShowTaskPanel(!(document.TaskPanel?.Visible ?? false));
         }
+
+        private void BtnCorrect_Click(object sender, RibbonControlEventArgs e) => ShowInProof(window => new StartCorrectView(window));
+
+        private void BtnPolish_Click(object sender, RibbonControlEventArgs e) => ShowInProof(window => new StartPolishView(window));
+
+        private void BtnLogin_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new UserLoginView(window));
+
+        private void BtnThesaurus_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new CustomThesaurusView(window));
+
+        private void BtnHistory_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new SaveHistoryView(window));
+
+        private void BtnIndustry_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new SwitchIndustriesView(window));
+
+        private void BtnUpdate_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new UpdateAssemblyView(window));
+
+        private void BtnActivation_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new DvdActivationView(window));
+
+        private void BtnAbout_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new AboutSystemView());
+
+        /// <summary>
+        /// The colour page does not make its view model: it is handed one before it is set up.
+        /// </summary>
+        private void BtnTheme_Click(object sender, RibbonControlEventArgs e) => ShowPage(window =>
+        {
+            ColorSelectorView view = new ColorSelectorView { ViewModel = new ThemeColorSelectorViewModel() };
+            view.Initialize(window);
+            return view;
+        });
 
         private void BtnExportMistake_Click(object sender, RibbonControlEventArgs e)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Office.Tools;
 using Quadalor_Common.Definitions;
+using Quadalor_Common.Models.Corrections;
 using Quadalor_Common.Util;
 using TortaZa.Model.HostApplications;
 using Word = Microsoft.Office.Interop.Word;
@@ -55,13 +56,31 @@ namespace TortaZa
 
         private void AddDocument(Word.Document document)
         {
+            DocumentAssembly assembly = new DocumentAssembly(document, Datetime.DateTime2Unix(DateTime.Now)) { Host = AddinHost.Word };
             lock (documentAssemblies)
             {
-                if (!documentAssemblies.ContainsKey(document))
+                if (documentAssemblies.ContainsKey(document))
                 {
-                    documentAssemblies[document] = new DocumentAssembly(document, Datetime.DateTime2Unix(DateTime.Now)) { Host = AddinHost.Word };
+                    return;
                 }
+                documentAssemblies[document] = assembly;
             }
+            CorrectionInformationEntity kept = App.CorrectionMistakeTemporary.FindName(document.FullName, HostProducts.Word);
+            if (kept?.CorrectionMistakes.Any() == true)
+            {
+                RestoreMistakes(assembly, kept);
+            }
+        }
+
+        /// <summary>
+        /// A document checked before in this session gets its kept results back in its pane, each
+        /// found again in the document; those that cannot be found are left out.
+        /// </summary>
+        private static void RestoreMistakes(DocumentAssembly assembly, CorrectionInformationEntity kept)
+        {
+            List<CorrectionMistake> mistakes = kept.CorrectionMistakes.Select(assembly.ReLocateMistake).Where(x => x != null).ToList();
+            assembly.ShowTaskPanel(true);
+            assembly.Proof.ViewModel.Initialize(mistakes, true);
         }
 
         private void Application_WindowActivate(Word.Document document, Word.Window window)
