@@ -97,12 +97,6 @@ namespace Quadalor_Common.Models.Corrections
         [JsonIgnore]
         public CommandBase IgnoreCommand => new CommandBase { CommandAction = IgnoreMistake };
 
-        [JsonIgnore]
-        public CommandBase NextCommand => new CommandBase { CommandAction = NextMistake };
-
-        [JsonIgnore]
-        public CommandBase PrevCommand => new CommandBase { CommandAction = PrevMistake };
-
         /// <summary>
         /// Binds host ranges to this mistake; each value must be of the type at the same index.
         /// </summary>

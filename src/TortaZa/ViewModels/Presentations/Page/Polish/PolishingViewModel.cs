@@ -1,8 +1,6 @@
 using System.Windows;
 using Quadalor_Common.Common;
 using Quadalor_Common.Definitions;
-using Quadalor_Common.Interfaces.Visualizations;
-using Quadalor_Common.Util;
 using TortaZa.Views.Presentations.Page.Polish;
 
 namespace TortaZa.ViewModels.Presentations.Page.Polish
@@ -11,14 +9,11 @@ namespace TortaZa.ViewModels.Presentations.Page.Polish
     /// A running polish of the active document: its progress, the button that stops it, and at
     /// its end the page of its result.
     /// </summary>
-    public class PolishingViewModel : PageViewModel<PolishingView>, IProgressVisualization
+    public class PolishingViewModel : ProgressPageViewModel<PolishingView>
     {
-        private double progressValue;
         private bool wordProcessing;
         private Visibility btnVisibility = Visibility.Hidden;
         private bool btnEnabled;
-        private string correctMessage;
-        private TaskPanelStatusEum correctStatus = TaskPanelStatusEum.Undone;
 
         public PolishingViewModel()
         {
@@ -27,21 +22,9 @@ namespace TortaZa.ViewModels.Presentations.Page.Polish
 
         public CommandBase StopCommand { get; }
 
-        public Chronograph Chronograph { get; private set; } = new Chronograph();
-
         public string PolishTaskId { get; set; }
 
         public bool PolishStoped { get; set; }
-
-        public double ProgressValue
-        {
-            get => progressValue;
-            set
-            {
-                progressValue = value;
-                NotifyPropertyChanged(nameof(ProgressValue));
-            }
-        }
 
         /// <summary>
         /// True while the document is read before it is sent.
@@ -76,34 +59,8 @@ namespace TortaZa.ViewModels.Presentations.Page.Polish
             }
         }
 
-        public string CorrectMessage
-        {
-            get => correctMessage;
-            set
-            {
-                correctMessage = value;
-                NotifyPropertyChanged(nameof(CorrectMessage));
-            }
-        }
-
-        /// <summary>
-        /// Once the polish has found changes, found none or has failed, the window shows the page
-        /// of that result.
-        /// </summary>
-        public TaskPanelStatusEum CorrectStatus
-        {
-            get => correctStatus;
-            set
-            {
-                correctStatus = value;
-                NotifyPropertyChanged(nameof(CorrectStatus));
-                Control.Dispatcher.BeginInvoke(new System.Action(ShowResult));
-            }
-        }
-
         public void Start()
         {
-            Chronograph = new Chronograph();
             Globals.ThisAddIn.GetActiveDocumentAssembly().Polish(this);
         }
 
@@ -114,7 +71,7 @@ namespace TortaZa.ViewModels.Presentations.Page.Polish
             Globals.ThisAddIn.GetActiveDocumentAssembly().PolishStop(PolishTaskId);
         }
 
-        private void ShowResult()
+        protected override void ShowResult()
         {
             switch (CorrectStatus)
             {

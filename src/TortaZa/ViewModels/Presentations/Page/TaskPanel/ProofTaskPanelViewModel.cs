@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Threading;
 using Microsoft.Office.Interop.Word;
+using Quadalor_Common.Common;
 using Quadalor_Common.Core;
 using Quadalor_Common.Definitions;
 using Quadalor_Common.Models.Corrections;
@@ -40,7 +41,19 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel
                 option.ViewModelHoster = SubOptions;
             }
             SelectedOption = StandardCheck;
+            NextCommand = new CommandBase { CommandAction = () => SelectedOption?.NextMistake() };
+            PrevCommand = new CommandBase { CommandAction = () => SelectedOption?.PrevMistake() };
+            ClearCommand = new CommandBase { CommandAction = () => Globals.ThisAddIn.GetActiveDocumentAssembly()?.ClearMistakes() };
         }
+
+        public CommandBase NextCommand { get; }
+
+        public CommandBase PrevCommand { get; }
+
+        /// <summary>
+        /// Clears the document's results: the pane, the kept entry and the marks.
+        /// </summary>
+        public CommandBase ClearCommand { get; }
 
         public StandardCheckViewModel StandardCheck { get; }
 
