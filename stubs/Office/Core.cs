@@ -10,18 +10,15 @@ namespace Microsoft.Office.Core
 
     public enum MsoShapeType
     {
-        msoPicture = 13
     }
 
     public enum MsoCTPDockPosition
     {
-        msoCTPDockPositionLeft = 0,
         msoCTPDockPositionRight = 2
     }
 
     public enum MsoCTPDockPositionRestrict
     {
-        msoCTPDockPositionRestrictNone = 0,
         msoCTPDockPositionRestrictNoChange = 1
     }
 }

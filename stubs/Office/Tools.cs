@@ -73,8 +73,6 @@ namespace Microsoft.Office.Tools
     {
         private readonly List<CustomTaskPane> panes = new List<CustomTaskPane>();
 
-        public int Count => panes.Count;
-
         public CustomTaskPane Add(UserControl control, string title, object window)
         {
             CustomTaskPane pane = new CustomTaskPane(control, title, window);

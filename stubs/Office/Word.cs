@@ -13,13 +13,7 @@ namespace Microsoft.Office.Interop.Word
 {
     public enum WdColor
     {
-        wdColorAutomatic = -16777216,
-        wdColorBlack = 0,
-        wdColorRed = 255,
-        wdColorYellow = 65535,
-        wdColorBrightGreen = 65280,
-        wdColorBlue = 16711680,
-        wdColorWhite = 16777215
+        wdColorAutomatic = -16777216
     }
 
     public enum WdUnderline
@@ -38,7 +32,6 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdOutlineLevel
     {
-        wdOutlineLevel1 = 1,
         wdOutlineLevelBodyText = 10
     }
 
@@ -56,7 +49,6 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdEndnoteLocation
     {
-        wdEndOfSection = 0,
         wdEndOfDocument = 1
     }
 
@@ -144,8 +136,6 @@ namespace Microsoft.Office.Interop.Word
         {
             this.application = application;
         }
-
-        public int Count => documents.Count;
 
         /// <summary>
         /// Opens a text file: its lines become paragraphs.
@@ -506,8 +496,6 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public class Revisions
     {
-        public int Count => 0;
-
         public void AcceptAll()
         {
         }
@@ -659,8 +647,6 @@ namespace Microsoft.Office.Interop.Word
         {
             section = new Section(document);
         }
-
-        public int Count => 1;
 
         public Section this[int index] => section;
     }

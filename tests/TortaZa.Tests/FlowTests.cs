@@ -1,4 +1,5 @@
 using Microsoft.Office.Interop.Word;
+using Quadalor_Common.Definitions;
 using TortaZa.Model.HostApplications;
 using Xunit;
 
@@ -7,12 +8,18 @@ namespace TortaZa.Tests
     public class FlowTests
     {
         [Fact]
-        public void ExportedPageIsTheOneTheMistakeStandsOn()
+        public void SavingNoResultsDropsTheKeptEntryAndClearingRemovesTheMarks()
         {
-            Document document = new Document("pages.docx", "第一页\f第二页按装");
+            Document document = new Document("keep.docx", "我们按装了软件");
+            DocumentAssembly assembly = new DocumentAssembly(document, 0);
+            App.GetCorrectionInformation(document.FullName);
+            document.Range(2, 4).Font.Underline = WdUnderline.wdUnderlineWavy;
 
-            Assert.Equal(1, DocumentAssembly.GetIndexPageNumber(document.Range(0, 3)));
-            Assert.Equal(2, DocumentAssembly.GetIndexPageNumber(document.Range(7, 9)));
+            assembly.SaveCorrectionMistake();
+            assembly.ClearMistakes();
+
+            Assert.Null(App.CorrectionMistakeTemporary.FindName(document.FullName, HostProducts.Word));
+            Assert.Equal(WdUnderline.wdUnderlineNone, document.Content.Font.Underline);
         }
     }
 }

@@ -29,6 +29,19 @@ namespace TortaZa.Tests
             return mistake;
         }
 
+        /// <summary>
+        /// A merged row as the pane makes it: a clone of the first occurrence holding them all.
+        /// </summary>
+        private static WordCorrectionMistake Row(params WordCorrectionMistake[] occurrences)
+        {
+            WordCorrectionMistake row = occurrences[0].Clone<WordCorrectionMistake>();
+            foreach (WordCorrectionMistake occurrence in occurrences)
+            {
+                row.AddMistake(occurrence);
+            }
+            return row;
+        }
+
         [Fact]
         public void FixPutsTheSuggestionInPlaceAndFixingAgainPutsTheWordBack()
         {
@@ -74,9 +87,7 @@ namespace TortaZa.Tests
             Document document = new Document("merge.docx", "按装了，又按装了");
             WordCorrectionMistake first = Mistake(document, 0);
             WordCorrectionMistake second = Mistake(document, 5);
-            WordCorrectionMistake row = first.Clone<WordCorrectionMistake>();
-            row.AddMistake(first);
-            row.AddMistake(second);
+            WordCorrectionMistake row = Row(first, second);
             List<CorrectionMistakeModifiedEvents> events = new List<CorrectionMistakeModifiedEvents>();
             row.ModifiedEventPublisher.CorrectionMistakeModified += (m, e) => events.Add(e);
 
@@ -97,9 +108,7 @@ namespace TortaZa.Tests
             Document document = new Document("range.docx", "按装了，又按装了");
             WordCorrectionMistake first = Mistake(document, 0);
             WordCorrectionMistake second = Mistake(document, 5);
-            WordCorrectionMistake row = first.Clone<WordCorrectionMistake>();
-            row.AddMistake(first);
-            row.AddMistake(second);
+            WordCorrectionMistake row = Row(first, second);
 
             Assert.Same(second, row.InRange(6, 6));
             Assert.Equal(1, row.SelectIndex);

@@ -46,8 +46,7 @@ namespace Quadalor_Common.Definitions
 
     public enum HostProducts
     {
-        Word,
-        Excel
+        Word
     }
 
     public enum AddinHost
@@ -133,7 +132,6 @@ namespace Quadalor_Common.Definitions
 
     public enum UserTypeEnum
     {
-        Free,
         Standard,
         Premium
     }
