@@ -302,11 +302,8 @@ namespace Microsoft.Office.Interop.Word
     {
         internal Window(Document document)
         {
-            Document = document;
             Selection = new Selection(document);
         }
-
-        public Document Document { get; }
 
         public Selection Selection { get; }
     }
@@ -345,8 +342,6 @@ namespace Microsoft.Office.Interop.Word
             this.document = document;
             SetRange(start, end);
         }
-
-        public Document Document => document;
 
         public int Start
         {
