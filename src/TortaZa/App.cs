@@ -48,9 +48,10 @@ namespace TortaZa
         public static CorrectionInformationCollection CorrectionMistakeTemporary { get; } = new CorrectionInformationCollection();
 
         /// <summary>
-        /// Reads the settings and the mistake-type and correction-type trees.
+        /// Reads the settings and the mistake-type and correction-type trees, once, when the add-in
+        /// first reaches App.
         /// </summary>
-        public static void Load()
+        private static void Load()
         {
             Setting = Read<AppSetting>("settings.json");
             SelectedMistakeTypes = Read<List<MistakeTypeModel>>("mistake_types.json");

@@ -32,7 +32,6 @@ namespace TortaZa
 
         private void ThisAddIn_Startup(object sender, EventArgs e)
         {
-            App.Load();
             Globals.Ribbons = new ThisRibbonCollection();
             Application.DocumentOpen += AddDocument;
             Application.NewDocument += AddDocument;

@@ -31,8 +31,6 @@ namespace TortaZa.Tests
         [Fact]
         public void SettingsAndTypeTreesLoadFromTheShippedFiles()
         {
-            App.Load();
-
             Assert.Equal(UpgradeBranches.通用, App.Setting.Systemd.Publishment.UpdateBranch.GetValues<UpgradeBranches>());
             Assert.StartsWith("http://127.0.0.1:", App.Setting.Systemd.ServiceAddress.Values);
             Assert.Contains(App.SelectedMistakeTypes.SelectMany(x => x.list), x => x.ability_ids.Contains(101));
