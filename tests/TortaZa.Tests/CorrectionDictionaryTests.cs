@@ -60,6 +60,22 @@ namespace TortaZa.Tests
         }
 
         [Fact]
+        public void RelocateSkipsTheMarksOfEmptyParagraphsMergedBeforeAParagraph()
+        {
+            // "今天按装了。\r\r\r大家再接再励。\r": the second range starts at an empty paragraph's
+            // "\r" and lists every character as visible.
+            CorrectionDictionaryAbstract dictionary = App.CorrectionHostFactory.CreateCorrectionDictionary();
+            int upload = 0, phonetic = 0;
+            AddFragment(dictionary, "今天按装了。\r", Characters(0, "今天按装了。\r"), "今天按装了。\n", ref upload, "今天按装了。\n", ref phonetic);
+            AddFragment(dictionary, "\r\r大家再接再励。\r", Characters(7, "\r\r大家再接再励。\r"), "大家再接再励。\n", ref upload, "大家再接再励。\n", ref phonetic);
+            CorrectionMistake mistake = new CorrectionMistake { PositionStart = 9, PositionEnd = 13 };
+
+            dictionary.Relocate(mistake, 0, false, "Upload");
+
+            Assert.Equal(new[] { 11, 15 }, new[] { mistake.PositionStart, mistake.PositionEnd });
+        }
+
+        [Fact]
         public void RelocateFollowsThePhoneticTrackWhereItIsLongerThanTheUpload()
         {
             CorrectionDictionaryAbstract dictionary = TwoParagraphs("我们(wǒ men)按装\n");

@@ -70,14 +70,18 @@ namespace TortaZa.Tests
             mistake.DispatchMarkMistake(MistakeCategoryTypes.All, new[] { "101" }, false, AddinHost.Word);
             WdColor marked = range.Font.UnderlineColor;
             WdUnderline underline = range.Font.Underline;
+            bool shown = mistake.IsShow;
             mistake.DispatchMarkMistake(MistakeCategoryTypes.All, new[] { "201" }, false, AddinHost.Word);
             WdUnderline otherType = range.Font.Underline;
+            bool shownForOtherType = mistake.IsShow;
             mistake.DispatchMarkMistake(MistakeCategoryTypes.MediumLevel, new[] { "101" }, false, AddinHost.Word);
 
             // The high level's colour is #E53935: Word keeps it as blue, green, red.
             Assert.Equal((WdColor)0x3539E5, marked);
             Assert.Equal(WdUnderline.wdUnderlineWavy, underline);
             Assert.Equal(WdUnderline.wdUnderlineNone, otherType);
+            Assert.True(shown);
+            Assert.False(shownForOtherType);
             Assert.Equal(WdUnderline.wdUnderlineNone, range.Font.Underline);
         }
 
@@ -100,6 +104,25 @@ namespace TortaZa.Tests
             Assert.Equal("安装了，又安装了\r", document.Content.Text);
             Assert.True(row.IsCorrect && first.IsCorrect && second.IsCorrect);
             Assert.Contains(CorrectionMistakeModifiedEvents.FixMistake, events);
+        }
+
+        [Fact]
+        public void RevertingAnOccurrenceOfAFixedRowBringsTheRowBackWithItsMark()
+        {
+            Document document = new Document("revert.docx", "按装了，又按装了");
+            WordCorrectionMistake first = Mistake(document, 0);
+            WordCorrectionMistake second = Mistake(document, 5);
+            WordCorrectionMistake row = Row(first, second);
+            row.FixMistakes();
+
+            first.FixMistakes();
+            row.DispatchMarkMistake(MistakeCategoryTypes.All, new[] { "101" }, false, AddinHost.Word);
+
+            Assert.Equal("按装了，又安装了\r", document.Content.Text);
+            Assert.True(row.IsShow && first.IsShow && !second.IsShow);
+            Assert.False(row.IsCorrect);
+            Assert.Equal(WdUnderline.wdUnderlineWavy, ((Range)first.GetFirstRange()).Font.Underline);
+            Assert.Equal(WdUnderline.wdUnderlineNone, ((Range)second.GetFirstRange()).Font.Underline);
         }
 
         [Fact]

@@ -293,14 +293,25 @@ namespace Quadalor_Common.Models.Corrections
 
         private static int MapStart(CorrectionFragmentAbstract fragment, int index)
         {
-            List<CorrectionCharacter> visible = fragment.ArticleRange.Characters.Where(x => x.Visible).ToList();
+            List<CorrectionCharacter> visible = UploadCharacters(fragment);
             return index < visible.Count ? visible[index].Position : -1;
         }
 
         private static int MapEnd(CorrectionFragmentAbstract fragment, int index)
         {
-            List<CorrectionCharacter> visible = fragment.ArticleRange.Characters.Where(x => x.Visible).ToList();
+            List<CorrectionCharacter> visible = UploadCharacters(fragment);
             return index <= visible.Count && index > 0 ? visible[index - 1].Position + 1 : -1;
+        }
+
+        /// <summary>
+        /// The visible characters that stand for the fragment's upload text, one for one. Where
+        /// the host lists more of them than the upload text holds, the surplus stands first: the
+        /// marks of the empty paragraphs that were merged before the paragraph.
+        /// </summary>
+        private static List<CorrectionCharacter> UploadCharacters(CorrectionFragmentAbstract fragment)
+        {
+            List<CorrectionCharacter> visible = fragment.ArticleRange.Characters.Where(x => x.Visible).ToList();
+            return visible.Skip(System.Math.Max(0, visible.Count - fragment.UploadRange.Text.Length)).ToList();
         }
     }
 

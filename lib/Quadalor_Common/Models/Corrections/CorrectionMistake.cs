@@ -171,6 +171,13 @@ namespace Quadalor_Common.Models.Corrections
             if (!MistakeList.Contains(mistake))
             {
                 MistakeList.Add(mistake);
+                // The row follows its occurrences as they are fixed, reverted, ignored or
+                // filtered out.
+                mistake.PropertyChanged += (sender, e) =>
+                {
+                    SetIsShow();
+                    SetIsCorrect();
+                };
             }
         }
 
@@ -219,8 +226,9 @@ namespace Quadalor_Common.Models.Corrections
         #region 文档操作
 
         /// <summary>
-        /// Marks the mistake when its level and type are selected (every listed mistake when
-        /// isAll), and clears its mark otherwise. A merged row does so for each occurrence.
+        /// Shows and marks the mistake when it is still to fix and its level and type are
+        /// selected (every listed mistake when isAll); hides it and clears its mark otherwise. A
+        /// merged row does so for each occurrence.
         /// </summary>
         public void DispatchMarkMistake(MistakeCategoryTypes level, string[] types, bool isAll, AddinHost host)
         {
@@ -231,7 +239,8 @@ namespace Quadalor_Common.Models.Corrections
             }
             bool levelSelected = level == MistakeCategoryTypes.All || level == Confidence;
             bool typeSelected = types != null && types.Contains(Type.belongId.ToString());
-            if (isAll || levelSelected && typeSelected)
+            IsShow = isAll || !IsCorrect && levelSelected && typeSelected;
+            if (IsShow)
             {
                 MarkMistake(host);
             }
@@ -251,14 +260,14 @@ namespace Quadalor_Common.Models.Corrections
 
         /// <summary>
         /// Puts the first suggestion in place of the word; on a corrected mistake puts the word
-        /// back. A merged row fixes each of its occurrences.
+        /// back. A merged row fixes each of its occurrences that is still to fix, and keeps them
+        /// so that one can be reverted later.
         /// </summary>
         public void FixMistakes()
         {
             if (MistakeList.Any())
             {
-                MistakeList.ToList().ForEach(x => x.FixMistakes());
-                MistakeList.Clear();
+                MistakeList.Where(x => !x.IsCorrect).ToList().ForEach(x => x.FixMistakes());
                 IsCorrect = true;
                 IsShow = false;
                 ModifiedEventPublisher.Publish(this, CorrectionMistakeModifiedEvents.FixMistake);

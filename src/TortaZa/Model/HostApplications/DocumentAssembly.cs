@@ -485,7 +485,6 @@ namespace TortaZa.Model.HostApplications
             {
                 viewModle.Host.ViewModel.DoWindowClosing();
                 cancelTokenSource.Cancel();
-                correctionTask.Dispose();
             };
         }
 
@@ -902,8 +901,6 @@ namespace TortaZa.Model.HostApplications
             {
                 viewModle.Host.ViewModel.DoWindowClosing();
                 cancelTokenSource.Cancel();
-                correctionTask.Dispose();
-                dictionaryTask.Dispose();
             };
         }
 

@@ -76,9 +76,9 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel
         }
 
         /// <summary>
-        /// The rows of the text check, which are what is kept of a document.
+        /// Every mistake of the text check, one entry per occurrence: what is kept of a document.
         /// </summary>
-        public ObservableCollection<CorrectionMistake> MistakeList => StandardCheck.MistakeList;
+        public ObservableCollection<CorrectionMistake> MistakeList => StandardCheck.SourceMistakes;
 
         /// <summary>
         /// Hands the mistakes to the page of their kind: polishing to the AI polish page, formula

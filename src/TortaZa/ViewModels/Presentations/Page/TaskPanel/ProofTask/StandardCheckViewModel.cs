@@ -1394,9 +1394,8 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                         break;
                     // Ignoring one occurrence removes it from its merged group and from the
                     // source. The list row goes away only when no other source mistake has the
-                    // same type id, confidence, word and first suggestion. mergeIndex is offset by
-                    // renderIndex to locate that row, and the key table is then rebuilt because
-                    // the later rows have shifted.
+                    // same type id, confidence, word and first suggestion. The row is found by its
+                    // key, and the key table is then rebuilt because the later rows have shifted.
                     case CorrectionMistakeModifiedEvents.SelectedIgnoreToNext:
                         if (keyValuePairs.TryGetValue(key, out mergeIndex))
                         {
@@ -1405,7 +1404,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                             int count = SourceMistakes.ToList().Where(x => x.Type.id == mis.Type.id && x.Confidence == mis.Confidence && x.Word == mis.Word && (x.Suggestions.FirstOrDefault() == mis.Suggestions.FirstOrDefault())).Count();
                             if (count == 0)
                             {
-                                MistakeList.RemoveAt(mergeIndex + renderIndex);
+                                MistakeList.Remove(MistakeList.FirstOrDefault(x => GetSameMistakeKey(x) == key));
                                 UpdateSameMistakeTable();
                             }
                         }
