@@ -55,14 +55,14 @@ namespace TortaZa
 
         private void AddDocument(Word.Document document)
         {
-            DocumentAssembly assembly = new DocumentAssembly(document, Datetime.DateTime2Unix(DateTime.Now)) { Host = AddinHost.Word };
+            DocumentAssembly assembly;
             lock (documentAssemblies)
             {
                 if (documentAssemblies.ContainsKey(document))
                 {
                     return;
                 }
-                documentAssemblies[document] = assembly;
+                assembly = documentAssemblies[document] = new DocumentAssembly(document, Datetime.DateTime2Unix(DateTime.Now)) { Host = AddinHost.Word };
             }
             CorrectionInformationEntity kept = App.CorrectionMistakeTemporary.FindName(document.FullName, HostProducts.Word);
             if (kept?.CorrectionMistakes.Any() == true)

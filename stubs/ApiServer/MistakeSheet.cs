@@ -17,8 +17,6 @@ namespace ApiServer
 
         public string Page { get; set; }
 
-        public string WordHtml { get; set; }
-
         public string[] Suggest { get; set; }
 
         [JsonPropertyName("handle_status")]
@@ -27,8 +25,6 @@ namespace ApiServer
         public int Position { get; set; }
 
         public MistakeType Type { get; set; }
-
-        public string ContextInfo { get; set; }
 
         [JsonPropertyName("um_error_level")]
         public int ErrorLevel { get; set; }

@@ -50,10 +50,6 @@ namespace ApiServer
         public MistakeType Type { get; set; }
 
         public int Confidence { get; set; }
-
-        public bool IsPremium { get; set; }
-
-        public string Extends { get; set; }
     }
 
     public class MistakeSuggestion

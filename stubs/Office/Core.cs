@@ -4,8 +4,7 @@ namespace Microsoft.Office.Core
 {
     public enum MsoTriState
     {
-        msoTrue = -1,
-        msoFalse = 0
+        msoTrue = -1
     }
 
     public enum MsoShapeType

@@ -34,20 +34,7 @@ namespace Microsoft.Office.Tools
     {
         private bool visible;
 
-        internal CustomTaskPane(UserControl control, string title, object window)
-        {
-            Control = control;
-            Title = title;
-            Window = window;
-        }
-
         public event EventHandler VisibleChanged;
-
-        public UserControl Control { get; }
-
-        public string Title { get; }
-
-        public object Window { get; }
 
         public int Width { get; set; }
 
@@ -75,7 +62,7 @@ namespace Microsoft.Office.Tools
 
         public CustomTaskPane Add(UserControl control, string title, object window)
         {
-            CustomTaskPane pane = new CustomTaskPane(control, title, window);
+            CustomTaskPane pane = new CustomTaskPane();
             panes.Add(pane);
             return pane;
         }

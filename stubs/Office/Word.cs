@@ -1,7 +1,7 @@
 // Stand-in for Word's object model (Microsoft.Office.Interop.Word), which is not served: a plain
 // in-memory document with the members that the add-in calls. Text and ranges over it, per-character
 // font marks, page = 1 + form feeds before the range end, and collections (formulas, shapes,
-// tables, notes, fields) that stay empty unless a caller adds to them.
+// tables, notes, fields) that stay empty.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,6 @@ namespace Microsoft.Office.Interop.Word
     public enum WdUnderline
     {
         wdUnderlineNone = 0,
-        wdUnderlineSingle = 1,
         wdUnderlineWavy = 11
     }
 
@@ -37,14 +36,12 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdNumberingRule
     {
-        wdRestartContinuous = 0,
         wdRestartSection = 1,
         wdRestartPage = 2
     }
 
     public enum WdNoteNumberStyle
     {
-        wdNoteNumberStyleArabic = 0
     }
 
     public enum WdEndnoteLocation
@@ -122,7 +119,15 @@ namespace Microsoft.Office.Interop.Word
             if (!cancel)
             {
                 Documents.Remove(document);
-                ActiveDocument = Documents.LastOrDefault();
+                if (ActiveDocument == document)
+                {
+                    // As Word does, another open document's window comes to the front.
+                    ActiveDocument = Documents.LastOrDefault();
+                    if (ActiveDocument != null)
+                    {
+                        Activate(ActiveDocument);
+                    }
+                }
             }
         }
     }
@@ -222,8 +227,6 @@ namespace Microsoft.Office.Interop.Word
         public Endnotes Endnotes { get; } = new Endnotes();
 
         public Sections Sections { get; }
-
-        internal int Length => text.Length;
 
         public Range Range(int start, int end)
         {
@@ -497,7 +500,7 @@ namespace Microsoft.Office.Interop.Word
     }
 
     /// <summary>
-    /// A collection of the object model: 1-based, empty until a caller adds to it.
+    /// A collection of the object model: 1-based; it stays empty.
     /// </summary>
     public class WordCollection<T> : IEnumerable<T>
     {
@@ -506,11 +509,6 @@ namespace Microsoft.Office.Interop.Word
         public int Count => items.Count;
 
         public T this[int index] => items[index - 1];
-
-        public void Add(T item)
-        {
-            items.Add(item);
-        }
 
         public IEnumerator<T> GetEnumerator()
         {

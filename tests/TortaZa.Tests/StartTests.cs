@@ -21,11 +21,12 @@ namespace TortaZa.Tests
             word.Activate(first);
             Document activeAfterActivate = Globals.ThisAddIn.GetActiveDocumentAssembly().CurrentDocument;
             first.Close();
+            Document activeAfterClose = Globals.ThisAddIn.GetActiveDocumentAssembly().CurrentDocument;
             addIn.OnShutdown();
 
             Assert.Same(second, activeAfterOpen);
             Assert.Same(first, activeAfterActivate);
-            Assert.Null(Globals.ThisAddIn.GetActiveDocumentAssembly());
+            Assert.Same(second, activeAfterClose);
         }
 
         [Fact]

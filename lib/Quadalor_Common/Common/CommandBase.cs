@@ -7,13 +7,11 @@ namespace Quadalor_Common.Common
     {
         public Action CommandAction { get; set; }
 
-        public Func<bool> CanExecuteFunc { get; set; }
-
         public event EventHandler CanExecuteChanged;
 
         public bool CanExecute(object parameter)
         {
-            return CanExecuteFunc == null || CanExecuteFunc();
+            return true;
         }
 
         public void Execute(object parameter)

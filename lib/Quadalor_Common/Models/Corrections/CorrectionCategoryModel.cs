@@ -9,14 +9,12 @@ namespace Quadalor_Common.Models.Corrections
     public class CorrectionCategoryModel : NotifyBase
     {
         private int itemCount;
-        private bool isChecked;
 
         public CorrectionCategoryModel(MistakeCategoryTypes categoryId, int itemCount, bool isEnabled, bool isChecked)
         {
             CategoryID = categoryId;
             ItemCount = itemCount;
             IsEnabled = isEnabled;
-            IsChecked = isChecked;
         }
 
         public MistakeCategoryTypes CategoryID { get; }
@@ -54,16 +52,6 @@ namespace Quadalor_Common.Models.Corrections
             {
                 itemCount = value;
                 NotifyPropertyChanged(nameof(ItemCount));
-            }
-        }
-
-        public bool IsChecked
-        {
-            get => isChecked;
-            set
-            {
-                isChecked = value;
-                NotifyPropertyChanged(nameof(IsChecked));
             }
         }
     }
