@@ -58,13 +58,9 @@ namespace Microsoft.Office.Tools
 
     public class CustomTaskPaneCollection
     {
-        private readonly List<CustomTaskPane> panes = new List<CustomTaskPane>();
-
         public CustomTaskPane Add(UserControl control, string title, object window)
         {
-            CustomTaskPane pane = new CustomTaskPane();
-            panes.Add(pane);
-            return pane;
+            return new CustomTaskPane();
         }
     }
 }
