@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Newtonsoft.Json;
 using Quadalor_Common.Core;
 
@@ -40,7 +39,8 @@ namespace Quadalor_Common.Models.Corrections
         public List<CorrectionMistake> Mistakes { get; set; }
 
         /// <summary>
-        /// A copy of the node and of its children.
+        /// A copy of the node without its children: the type filters add the children that
+        /// were found.
         /// </summary>
         public MistakeTypeModel Clone()
         {
@@ -49,9 +49,7 @@ namespace Quadalor_Common.Models.Corrections
                 main_id = main_id,
                 name = name,
                 ability_ids = ability_ids,
-                IsChecked = IsChecked,
-                list = list?.Select(x => x.Clone()).ToList(),
-                subclass = subclass?.Select(x => x.Clone()).ToList()
+                IsChecked = IsChecked
             };
         }
     }

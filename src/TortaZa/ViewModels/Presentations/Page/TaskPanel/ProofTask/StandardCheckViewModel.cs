@@ -653,9 +653,8 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         }
 
         /// <summary>
-        /// Rebuilds the key table against MistakeList rows instead of mergedMistakes. Each key
-        /// points to the row whose start position matches the first source mistake with that key.
-        /// If no row matches, the key maps to -1.
+        /// Rebuilds the key table after a group has left mergedMistakes. Each key of the source
+        /// mistakes points to the group with that key again, or to -1 if there is none.
         /// </summary>
         private void UpdateSameMistakeTable()
         {
@@ -667,8 +666,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 string key = GetSameMistakeKey(mistake);
                 if (!keyValuePairs.TryGetValue(key, out var index))
                 {
-                    CorrectionMistake m = MistakeList.ToList().Find(x => x.PositionStart == mistake.PositionStart);
-                    int mergeIndex = MistakeList.IndexOf(m);
+                    int mergeIndex = mergedMistakes.FindIndex(x => GetSameMistakeKey(x) == key);
                     keyValuePairs.Add(key, mergeIndex);
                 }
             }
@@ -1395,7 +1393,8 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                     // Ignoring one occurrence removes it from its merged group and from the
                     // source. The list row goes away only when no other source mistake has the
                     // same type id, confidence, word and first suggestion. The row is found by its
-                    // key, and the key table is then rebuilt because the later rows have shifted.
+                    // key, its group leaves mergedMistakes so that no switch lists it again, and the
+                    // key table is then rebuilt because the later groups have shifted.
                     case CorrectionMistakeModifiedEvents.SelectedIgnoreToNext:
                         if (keyValuePairs.TryGetValue(key, out mergeIndex))
                         {
@@ -1405,6 +1404,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                             if (count == 0)
                             {
                                 MistakeList.Remove(MistakeList.FirstOrDefault(x => GetSameMistakeKey(x) == key));
+                                mergedMistakes.RemoveAt(mergeIndex);
                                 UpdateSameMistakeTable();
                             }
                         }
@@ -1460,6 +1460,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 }
                 else
                 {
+                    Message = string.Empty;
                     Status = TaskPanelStatusEum.Done;
                 }
             }
