@@ -3,7 +3,6 @@ using System.Windows;
 using Microsoft.Office.Tools.Ribbon;
 using Quadalor_Styles.Views.Presentations.Windows;
 using TortaZa.Model.HostApplications;
-using TortaZa.ViewModels.Forms.Menus;
 using TortaZa.ViewModels.Presentations.Page.Export;
 using TortaZa.Views.Presentations.Page.Account;
 using TortaZa.Views.Presentations.Page.Correct;
@@ -90,15 +89,7 @@ namespace TortaZa
 
         private void BtnAbout_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new AboutSystemView());
 
-        /// <summary>
-        /// The colour page does not make its view model: it is handed one before it is set up.
-        /// </summary>
-        private void BtnTheme_Click(object sender, RibbonControlEventArgs e) => ShowPage(window =>
-        {
-            ColorSelectorView view = new ColorSelectorView { ViewModel = new ThemeColorSelectorViewModel() };
-            view.Initialize(window);
-            return view;
-        });
+        private void BtnTheme_Click(object sender, RibbonControlEventArgs e) => ShowPage(window => new ColorSelectorView(window));
 
         private void BtnExportMistake_Click(object sender, RibbonControlEventArgs e)
         {

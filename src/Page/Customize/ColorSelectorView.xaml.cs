@@ -12,8 +12,8 @@ namespace TortaZa.Views.Presentations.Page.Customize
 
         private ThemeColorSelectorViewModel viewModel;
         /// <summary>
-        /// This class never creates the view model. Whoever builds the page must assign it before
-        /// Initialize runs.
+        /// The constructor that takes a host creates the view model. Whoever builds the page with
+        /// the parameterless constructor must assign it before Initialize runs.
         /// </summary>
         public ThemeColorSelectorViewModel ViewModel
         {
@@ -30,6 +30,7 @@ namespace TortaZa.Views.Presentations.Page.Customize
         public ColorSelectorView(BaseWindow host)
         {
             InitializeComponent();
+            ViewModel = new ThemeColorSelectorViewModel();
             Initialize(host);
         }
 

@@ -12,17 +12,16 @@ namespace TortaZa.Views.Presentations.Page.Export
         public ExportMistakeExcelViewModel ViewModel;
         
         /// <summary>
-        /// filePath is stored as FullPath inside the initializer, so the target path is already
-        /// known when DataContext is assigned and bindings first run.
+        /// filePath goes to the view model's constructor, so the target path is known before the
+        /// export that the constructor starts reads it.
         /// </summary>
         public ExportMistakeExcelView(BaseWindow window, string filePath)
         {
             InitializeComponent();
-            ViewModel = new ExportMistakeExcelViewModel
+            ViewModel = new ExportMistakeExcelViewModel(filePath)
             {
                 Control = this,
-                Host = window,
-                FullPath = filePath
+                Host = window
             };
             DataContext = ViewModel;
         }

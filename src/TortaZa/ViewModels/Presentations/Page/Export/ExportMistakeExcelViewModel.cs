@@ -143,12 +143,14 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
         private Visibility msgVisible = default;
         private Visibility progressVisible = default;
         private Visibility btnVisible = default;
+        private readonly object progressLock = new object();
         /// <summary>
         /// Initial state shows only the exporting image and the progress bar, while the result
         /// image, message and close button stay collapsed until generation ends.
         /// </summary>
-        public ExportMistakeExcelViewModel()
+        public ExportMistakeExcelViewModel(string fullPath)
         {
+            path = fullPath;
             ExportingImgVisible = Visibility.Visible;
             ProgressVisible = Visibility.Visible;
             FailedImgVisible = Visibility.Collapsed;
@@ -161,11 +163,20 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
             };
             // Report generation starts on a thread-pool thread and is not awaited, so the
             // constructor returns at once and the property-change notifications below are raised
-            // from a background thread.
+            // from a background thread. An exception in it ends the dialog on the failure view.
             Task.Run(() =>
             {
-                GenerateReportAsync();
-            });            
+                return GenerateReportAsync();
+            }).ContinueWith(task =>
+            {
+                Log.Error(task.Exception, "生成勘误表失败");
+                Message = "生成勘误表失败";
+                FailedImgVisible = Visibility.Visible;
+                ExportingImgVisible = Visibility.Collapsed;
+                ProgressVisible = Visibility.Collapsed;
+                MsgVisible = Visibility.Visible;
+                BtnVisible = Visibility.Visible;
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public async Task GenerateReportAsync()
@@ -177,9 +188,9 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
             var mistakeList = proofTaskViewModel?.GetMistakeList();
             if (mistakeList == null || !mistakeList.Any())
             {
-                // With nothing to export, the method shows a box and returns without touching any
-                // visibility flag.
+                // With nothing to export, the method shows a box and then closes the dialog.
                 QuadalorMessageBox.ShowMessageBox("暂无错误", true, true, "提示", 360, 210);
+                Host.Dispatcher.Invoke(DoClose);
                 return;
             }
 
@@ -191,11 +202,18 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
             Task.Run(() =>
             {
                 // This simulated ticker owns only the 0–80 range. The download loop drives 80–100,
-                // so the ticker must stop at 80.
+                // so the ticker must stop at 80. The step and the main path's 80 take the same
+                // lock, so no step lands after 80 has been set.
                 while (ProgressValue < 80)
                 {
                     Task.Delay(msDelay).Wait();
-                    ProgressValue += 1;
+                    lock (progressLock)
+                    {
+                        if (ProgressValue < 80)
+                        {
+                            ProgressValue += 1;
+                        }
+                    }
                 }
             });
             var itemList =
@@ -217,7 +235,10 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
             Service.CheckResponse(responseOrigin, ref response);
             // Setting 80 here ends the ticker loop once the service has answered, even if the
             // ticker had not yet reached 80.
-            ProgressValue = 80;
+            lock (progressLock)
+            {
+                ProgressValue = 80;
+            }
             if (response != null && response.code == 200)
             {
                 var url = response.data.file;
@@ -228,10 +249,12 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
                         // the process, not just this request.
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                         HttpWebRequest myReq =(HttpWebRequest)HttpWebRequest.Create(url);
-                        HttpWebResponse myrp =(HttpWebResponse)myReq.GetResponse();
+                        // The response and both streams are released when the block is left, on
+                        // an error too.
+                        using HttpWebResponse myrp =(HttpWebResponse)myReq.GetResponse();
                         long totalBytes = myrp.ContentLength;
-                        Stream st = myrp.GetResponseStream();
-                        Stream so = new FileStream(path, FileMode.Create);
+                        using Stream st = myrp.GetResponseStream();
+                        using Stream so = new FileStream(path, FileMode.Create);
                         long totalDownloadedByte = 0;
                         byte[] by = new byte[1024];
                         int osize = st.Read(by, 0, by.Length);
@@ -243,16 +266,14 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
                             so.Write(by, 0, osize);
                             osize = st.Read(by, 0, by.Length);
                             // Maps the downloaded share to 0–20 using long integer division, e.g.
-                            // 512 of 1024 bytes gives 10, so progress is 90.
-                            var value = (totalDownloadedByte* 20) / totalBytes;
+                            // 512 of 1024 bytes gives 10, so progress is 90. Without a known
+                            // length (-1 when chunked) it stays at 80.
+                            var value = totalBytes > 0 ? (totalDownloadedByte* 20) / totalBytes : 0;
                             ProgressValue = 80 + value;
                         }
                         so.Close();
                         st.Close();
                         myReq = null;
-                        myrp = null;
-                        st = null;
-                        so = null;
                         by = null;
                     }
                     catch (Exception ex)

@@ -531,7 +531,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             {
                 return new CommandBase
                 {
-                    CommandAction = () => { isShowMistakeTypePopup = !isShowMistakeTypePopup; }
+                    CommandAction = () => { IsShowMistakeTypePopup = !IsShowMistakeTypePopup; }
                 };
             }
         }
@@ -591,7 +591,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 List<CorrectionMistake> preRenderMs = preRenderMistakes.Take(batchRenderLimit).ToList();             //取前单批数据即可
                 preRenderMs.ForEach(m => MistakeList.Add(m));
                 RenderMistakes(preRenderMs);
-                alreadyRenderCount += batchRenderLimit;
+                alreadyRenderCount += preRenderMs.Count;
             }
             setTaskPanelStatusAndMessage();
             Serilog.Log.Information("StandardCheckViewModel Initialize end");
@@ -815,7 +815,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 List<CorrectionMistake> preRenderMs = preRenderMistakes.Take(batchRenderLimit).ToList();
                 preRenderMs.ForEach(m => MistakeList.Add(m));
                 RenderMistakes(preRenderMs);
-                alreadyRenderCount += batchRenderLimit;
+                alreadyRenderCount += preRenderMs.Count;
                 selected.IsReadOnly = false;
             }
         }
@@ -919,7 +919,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 List<CorrectionMistake> preRenderMs = preRenderMistakes.Take(batchRenderLimit).ToList();
                 preRenderMs.ForEach(m => MistakeList.Add(m));
                 RenderMistakes(preRenderMs);
-                alreadyRenderCount += batchRenderLimit;
+                alreadyRenderCount += preRenderMs.Count;
                 mistakeLevelModifing = false;
             }
         }
@@ -1117,7 +1117,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                                         previous.Add(parent);
                                     }
                                     parent = previous;
-                                    previous = (parent.ParentId >= 0) ? CorrectionType.FindById(parent.ParentId) ?? App.CorrectionType.FindById(parent.ParentId) : null;
+                                    previous = (parent.ParentId >= 0) ? CorrectionType.FindById(parent.ParentId) ?? App.CorrectionType.FindById(parent.ParentId)?.Clone() as CorrectionTypeModel : null;
                                 }
                         }
                     }
@@ -1197,7 +1197,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         /// <summary>
         /// Marks each non-premium mistake in the document for the current level and types. It
         /// accepts revisions on its first range and marks the matching merged row as shown. Keys
-        /// that point outside the current list are skipped.
+        /// whose group has gone are skipped.
         /// </summary>
         public override void RenderMistakes(List<CorrectionMistake> mistakes)
         {
@@ -1216,13 +1216,13 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 mistake.DispatchMarkMistake(SelectedMistakeLevel?.CategoryID ?? MistakeCategoryTypes.All, selectedMistakeTypes.ToArray(), isAll, d.Host);
                 AcceptRevision(mistake.GetFirstRange(), d);
                 string key = GetSameMistakeKey(mistake);
-                // Keys outside the current list bounds are skipped, so stale indexes from an
-                // earlier window do not throw.
+                // The key points into mergedMistakes, so the mistake's own group is flagged; a key
+                // whose group has gone (-1) is skipped.
                 if (keyValuePairs.TryGetValue(key, out var index))
                 {
-                    if (index >= 0 && index < MistakeList.Count)
+                    if (index >= 0 && index < mergedMistakes.Count)
                     {
-                        MistakeList[index].SetIsShow();
+                        mergedMistakes[index].SetIsShow();
                     }
                 }
             }
@@ -1270,6 +1270,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                     MistakeList.Insert(0, ls[i - 1]);
                 }
                 index = ls.Count - 1;
+                renderIndex -= ls.Count;
             }
             alreadyRenderCount += ls.Count;
             DocumentAssembly d = Globals.ThisAddIn.GetActiveDocumentAssembly();
@@ -1288,9 +1289,9 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 string key = GetSameMistakeKey(mistake);
                 if (keyValuePairs.TryGetValue(key, out var mergeIndex))
                 {
-                    if (mergeIndex >= 0 && mergeIndex < MistakeList.Count)
+                    if (mergeIndex >= 0 && mergeIndex < mergedMistakes.Count)
                     {
-                        MistakeList[mergeIndex].SetIsShow();
+                        mergedMistakes[mergeIndex].SetIsShow();
                     }
                 }
             }
@@ -1312,12 +1313,11 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 }
                 else
                 {
-                    // When scrolling up, the window start moves back by the overflow and the extra
-                    // rows are trimmed from the bottom instead.
-                    renderIndex -= (alreadyRenderCount - totalRenderLimit);
+                    // When scrolling up, the window start has already moved back by the batch, and
+                    // the extra rows are trimmed from the bottom instead.
                     alreadyRenderCount = totalRenderLimit;
                     int count = MistakeList.Count - 1;
-                    for (int i = count; i > totalRenderLimit; i--)
+                    for (int i = count; i >= totalRenderLimit; i--)
                     {
                         MistakeList.RemoveAt(i);
                     }
@@ -1630,7 +1630,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                             preRenderMistakes.Skip(index).Take(batchRenderLimit).ToList().ForEach(prm => MistakeList.Add(prm));
                             istrue = true;
                             renderIndex = index;
-                            alreadyRenderCount = batchRenderLimit;
+                            alreadyRenderCount = MistakeList.Count;
                             RenderMistakes(MistakeList.ToList());
                         }
                         else
