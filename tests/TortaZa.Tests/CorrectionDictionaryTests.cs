@@ -117,19 +117,22 @@ namespace TortaZa.Tests
         [Fact]
         public void LocateMistakesPlacesMovedMistakesAndDropsThoseThatCannotBePlaced()
         {
-            Document document = new Document("locate.docx", "前言\r我们按装了软件\r");
+            Document document = new Document("locate.docx", "前言\r我们按装了软件\r这一段落里面没有那个词语了\r");
             DocumentAssembly assembly = new DocumentAssembly(document, 0);
             List<CorrectionMistake> mistakes = new List<CorrectionMistake>
             {
                 new WordCorrectionMistake { PositionStart = 5, PositionEnd = 7, WordHtml = "按装" },
                 new WordCorrectionMistake { PositionStart = 3, PositionEnd = 5, WordHtml = "按装" },
-                new WordCorrectionMistake { PositionStart = -1, PositionEnd = 1, WordHtml = "前" }
+                new WordCorrectionMistake { PositionStart = -1, PositionEnd = 1, WordHtml = "前" },
+                // Neither at its place nor within ten characters of it: it gets no range.
+                new WordCorrectionMistake { PositionStart = 22, PositionEnd = 24, WordHtml = "按装" }
             };
 
             assembly.LocateMistakes(ref mistakes);
 
-            Assert.Equal(2, mistakes.Count);
-            Assert.All(mistakes, m => Assert.Equal(new[] { 5, 7 }, new[] { ((Range)m.GetFirstRange()).Start, ((Range)m.GetFirstRange()).End }));
+            Assert.Equal(3, mistakes.Count);
+            Assert.All(mistakes.Take(2), m => Assert.Equal(new[] { 5, 7 }, new[] { ((Range)m.GetFirstRange()).Start, ((Range)m.GetFirstRange()).End }));
+            Assert.Null(mistakes[2].GetFirstRange());
         }
 
         [Fact]

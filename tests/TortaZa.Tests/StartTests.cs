@@ -1,6 +1,8 @@
 using System.Linq;
 using Microsoft.Office.Interop.Word;
+using Microsoft.Office.Tools;
 using Quadalor_Common.Definitions;
+using TortaZa.Model.HostApplications;
 using Xunit;
 
 namespace TortaZa.Tests
@@ -16,10 +18,16 @@ namespace TortaZa.Tests
             addIn.OnStartup();
             Document first = word.Documents.Add("first.docx", "一");
             Document second = word.Documents.Add("second.docx", "二");
-            Document activeAfterOpen = Globals.ThisAddIn.GetActiveDocumentAssembly().CurrentDocument;
+            DocumentAssembly secondAssembly = Globals.ThisAddIn.GetActiveDocumentAssembly();
+            Document activeAfterOpen = secondAssembly.CurrentDocument;
+            // The second document's pane is shown; it hides while the first is active and comes
+            // back with the second.
+            secondAssembly.TaskPanel = new CustomTaskPane();
+            secondAssembly.TaskPanelVisibility = true;
 
             word.Activate(first);
             Document activeAfterActivate = Globals.ThisAddIn.GetActiveDocumentAssembly().CurrentDocument;
+            bool paneWhileInactive = secondAssembly.TaskPanel.Visible;
             first.Close();
             Document activeAfterClose = Globals.ThisAddIn.GetActiveDocumentAssembly().CurrentDocument;
             addIn.OnShutdown();
@@ -27,6 +35,9 @@ namespace TortaZa.Tests
             Assert.Same(second, activeAfterOpen);
             Assert.Same(first, activeAfterActivate);
             Assert.Same(second, activeAfterClose);
+            Assert.False(paneWhileInactive);
+            Assert.True(secondAssembly.TaskPanel.Visible);
+            Assert.Equal("关闭校对面板", Globals.Ribbons.Quadalor_Menu.Buttons.Single(x => x.Name == "btnShowProof").Label);
         }
 
         [Fact]

@@ -56,6 +56,8 @@ namespace TortaZa.Model.HostApplications
 
         private bool dictionaryDone { get; set; }
 
+        private Task dictionaryTask { get; set; }
+
         private Range binaryStartRange { get; set; }
 
         private Range binaryEndRange { get; set; }
@@ -89,13 +91,14 @@ namespace TortaZa.Model.HostApplications
             get { return isActive; }
             set
             {
-                isActive = value;
                 // The stored flag is synced with the pane's real state before visibility is
-                // applied again.
-                if (TaskPanel != null && TaskPanelVisibility != TaskPanel.Visible)
+                // applied again, but only while the document was active: a pane hidden on
+                // deactivation keeps its flag and comes back on activation.
+                if (TaskPanel != null && isActive && TaskPanelVisibility != TaskPanel.Visible)
                 {
                     TaskPanelVisibility = TaskPanel.Visible;
                 }
+                isActive = value;
                 SetTaskPanelVisibility();
             }
         }
@@ -360,6 +363,11 @@ namespace TortaZa.Model.HostApplications
                 {
                     // Finding the target range.
                     int superIndex = GetRangeText(range).Length == 0 ? 0 : GetRangeText(range).IndexOf(word);
+                    // The word is not within the window: there is no range for it.
+                    if (superIndex < 0)
+                    {
+                        return null;
+                    }
                     range.Start += superIndex;
                     range.End = range.Start + word.Length;
                     var ww = GetRangeText(range);
@@ -570,7 +578,7 @@ namespace TortaZa.Model.HostApplications
                 }
                 else
                 {
-                    message = correctResult.GetMessage();
+                    message = correctResult?.GetMessage() ?? "润色失败";
                 }
                 if (App.Setting.Systemd.DebugMode.GetValue())
                 {
@@ -810,6 +818,12 @@ namespace TortaZa.Model.HostApplications
                     actuallyindex = positions[0];
                     uploadIndex = positions[1];
                 }
+                else
+                {
+                    // The fragment stands where it stood: both positions move past it.
+                    actuallyindex = fragment.ArticleRange.End;
+                    uploadIndex = fragment.UploadRange.End;
+                }
                 fragments.Add(fragment);
                 article_part = string.Empty;
                 articlePartIndex++;
@@ -885,7 +899,7 @@ namespace TortaZa.Model.HostApplications
             phoneticSegments = new ConcurrentQueue<string>();
             // Producer task. It builds the dictionary and enqueues text segments of up to 10000
             // characters.
-            Task dictionaryTask = Task.Run(() =>
+            dictionaryTask = Task.Run(() =>
             {
                 GenerateCorrectionDictionaryNew(viewModle, cancelTokenSource);
             }, cancelTokenSource.Token);
@@ -991,8 +1005,8 @@ namespace TortaZa.Model.HostApplications
                                 continue;
                             // 生成图片
                             byte[] imgByteArr = (byte[])item.Range.EnhMetaFileBits;
-                            MemoryStream memoryStream = new MemoryStream(imgByteArr);
-                            Image formulaImg = Image.FromStream(memoryStream);
+                            using MemoryStream memoryStream = new MemoryStream(imgByteArr);
+                            using Image formulaImg = Image.FromStream(memoryStream);
                             string base64String = Convert.ToBase64String(imgByteArr);
                             // html src字符
                             string src = $"data:image/png;base64,{base64String}";
@@ -1037,8 +1051,8 @@ namespace TortaZa.Model.HostApplications
                             if (imgByteArr != null)
                             {
                                 // 生成图片
-                                MemoryStream memoryStream = new MemoryStream(imgByteArr);
-                                Image formulaImg = Image.FromStream(memoryStream);
+                                using MemoryStream memoryStream = new MemoryStream(imgByteArr);
+                                using Image formulaImg = Image.FromStream(memoryStream);
                                 string base64String = Convert.ToBase64String(imgByteArr);
                                 // html src字符
                                 string src = $"data:image/png;base64,{base64String}";
@@ -1076,8 +1090,8 @@ namespace TortaZa.Model.HostApplications
                         string rangeText = GetRangeText(item.Range);
                         byte[] imgByteArr = (byte[])item.Range.EnhMetaFileBits;
                         // 生成图片
-                        MemoryStream memoryStream = new MemoryStream(imgByteArr);
-                        Image formulaImg = Image.FromStream(memoryStream);
+                        using MemoryStream memoryStream = new MemoryStream(imgByteArr);
+                        using Image formulaImg = Image.FromStream(memoryStream);
                         string base64String = Convert.ToBase64String(imgByteArr);
                         // html src字符
                         string src = $"data:image/png;base64,{base64String}";
@@ -1203,8 +1217,8 @@ namespace TortaZa.Model.HostApplications
                     var note = GetNote(noteArticleRange, noteRange, currentDocument.Footnotes.NumberStyle, item.Index, NoteTypes.Footnote, index);
                     oFootnotes.Add(note);
                 }
-                // Endnotes reuse index without resetting it.
-                sectionIndex = 1; pageIndex = 1;
+                // Endnotes are counted from the start again.
+                index = 0; sectionIndex = 1; pageIndex = 1;
                 foreach (Endnote item in CurrentDocument.Endnotes)
                 {
                     IsTaskCancled(cancellationToken);
@@ -1444,6 +1458,10 @@ namespace TortaZa.Model.HostApplications
                         foreach (Field field in articleRange.Fields)
                         {
                             bool isPhonetic = IsPhonetic(field, out string codeText, out string text, out string phonetic);
+                            // Every field, phonetic or not, has its end mark in the upload text,
+                            // so each one finds its own mark. searchFrom walks past the marks
+                            // already handled.
+                            searchFrom = upload_part.IndexOf("\u0015", searchFrom);
                             if (isPhonetic)
                             {
                                 if (string.IsNullOrEmpty(phonetics))
@@ -1455,8 +1473,7 @@ namespace TortaZa.Model.HostApplications
                                 codeText = "\n" + codeText + "\u0015";
                                 var replace = phonetics.IndexOf(codeText);
                                 // Each phonetic field's end mark in the upload text is replaced by
-                                // the base text. searchFrom walks past the marks already handled.
-                                searchFrom = upload_part.IndexOf("\u0015", searchFrom);
+                                // the base text.
                                 if (searchFrom >= 0)
                                 {
                                     upload_part = upload_part.Remove(searchFrom, 1);
@@ -1628,6 +1645,11 @@ namespace TortaZa.Model.HostApplications
                     // Short poll interval while waiting for the producer to enqueue the next
                     // segment.
                     await Task.Delay(500);
+                    // A failed producer never sets dictionaryDone: its error ends the run.
+                    if (dictionaryTask.IsFaulted)
+                    {
+                        throw dictionaryTask.Exception.InnerException;
+                    }
                     int total = predictTotal;
                     // Stop only when the producer has finished and nothing is left to send.
                     // Checking dictionaryDone alone could drop segments still queued.
@@ -1641,7 +1663,7 @@ namespace TortaZa.Model.HostApplications
                         // Once the last segment is known, the real page count replaces the
                         // estimate. That way the index sent with this request reports a matching
                         // total.
-                        if (section.IsLast || (dictionaryDone && wordsSegments.Count == 1))
+                        if (section.IsLast || (dictionaryDone && wordsSegments.IsEmpty))
                         {
                             total = page;
                             Log.Information("实际总分段数{0}", page);
@@ -1791,18 +1813,17 @@ namespace TortaZa.Model.HostApplications
                         {
                             break;
                         }
-                        // Phonetic offsets advance by the length of the text segment most recently
-                        // dequeued.
-                        phoneticOffset += StringHelper.GetWordTextLength(section.TextSegment);
-                        Log.Information("拼音校对总字符数{0}，预计分{1}段校对，当前第{2}段", charsCount, predictTotal, page);
-                        page++;
+                        // Phonetic offsets advance by the length of the phonetic segment just
+                        // checked, the track that its positions are relocated on. The page and the
+                        // characters still waiting were counted with its text segment.
+                        phoneticOffset += StringHelper.GetWordTextLength(phoneticText);
+                        Log.Information("拼音校对总字符数{0}，预计分{1}段校对，当前第{2}段", charsCount, predictTotal, page - 1);
 
                         // ProgressControl
                         if (predictTotal > 1)
                         {
                             double progressValue = page < predictTotal ? page * 100 / predictTotal : 99;
                             FakeProgressAsync(viewModel, viewModel.ProgressValue, 1, 1000, progressValue);
-                            viewModel.CharsCount -= section.TextSegment.Length;
                         }
                         else
                         {
@@ -1811,23 +1832,24 @@ namespace TortaZa.Model.HostApplications
                     }
                 }
                 System.Threading.Tasks.Task formatResult = null;
+                System.Threading.Tasks.Task formulaResult = null;
                 // Formula and format checks run only on the interior update branch.
                 if (App.Setting.Systemd.Publishment.UpdateBranch.GetValues<UpgradeBranches>() == UpgradeBranches.Interior)
                 {
-                    var formulaResult = Task.Run(() =>
+                    formulaResult = Task.Run(() =>
                     {
-                        DoFormulaCorrectAsync();
+                        return DoFormulaCorrectAsync();
                     });
                     formatResult = Task.Run(() =>
                     {
-                        DoFormatCorrectAsync();
+                        return DoFormatCorrectAsync();
                     });
                 }
-                // Only wait for the format task when it is still running and no error was met. The
-                // formula task is not awaited here.
-                if (formatResult != null && formatResult.Status == TaskStatus.Running && !hasError)
+                // Wait for both checks, started or not, when no error was met; an exception of
+                // either then ends the run.
+                if (formatResult != null && !hasError)
                 {
-                    Task.WaitAll(new Task[] { formatResult });
+                    Task.WaitAll(new Task[] { formatResult, formulaResult });
                 }
                 if (mistakes.Count > 0 && !hasError)
                 {
