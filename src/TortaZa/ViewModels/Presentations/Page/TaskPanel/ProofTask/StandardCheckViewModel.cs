@@ -72,7 +72,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         private int totalPremiumMistakesCount = 0;
         private bool isShowProcessing = false;
 
-        private Dictionary<string, int> keyValuePairs = new Dictionary<string, int>();
+        private Dictionary<string, int> sameMistakeTable = new Dictionary<string, int>();
 
         public StandardCheckViewModel()
         {
@@ -555,7 +555,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         public override void Initialize(List<CorrectionMistake> mistakes = null, bool isSaved = false, CorrectionTaskPanelSubdivides industry = CorrectionTaskPanelSubdivides.ALL, int depth = 0)
         {
             base.Initialize(mistakes, isSaved, industry, depth);
-            Serilog.Log.Information("StandardCheckViewModel Initialize Start");
+            Log.Information("StandardCheckViewModel Initialize Start");
 
             IsSelecAllMistakeType = true;
             SelectTypeCount = "全部";
@@ -594,7 +594,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 alreadyRenderCount += preRenderMs.Count;
             }
             setTaskPanelStatusAndMessage();
-            Serilog.Log.Information("StandardCheckViewModel Initialize end");
+            Log.Information("StandardCheckViewModel Initialize end");
         }
 
         /// <summary>
@@ -609,14 +609,14 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         }
 
         /// <summary>
-        /// Groups the source mistakes into mergedMistakes. keyValuePairs maps each same-mistake key
+        /// Groups the source mistakes into mergedMistakes. sameMistakeTable maps each same-mistake key
         /// to its index in mergedMistakes. Premium mistakes are skipped and so never appear in the
         /// merged list. Ranges are bound to the document only for unsaved results.
         /// </summary>
         private void InitSameMistakeTable(bool isSaved)
         {
             DocumentAssembly d = Globals.ThisAddIn.GetActiveDocumentAssembly();
-            keyValuePairs.Clear();
+            sameMistakeTable.Clear();
             for (int i = 0; i < SourceMistakes.Count; i++)
             {
                 CorrectionMistake mistake = SourceMistakes[i];
@@ -630,7 +630,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 }
                 mistake.IsShow = true;
                 string key = GetSameMistakeKey(mistake);
-                if (keyValuePairs.TryGetValue(key, out int index))
+                if (sameMistakeTable.TryGetValue(key, out int index))
                 {
                     mergedMistakes[index].AddMistake(mistake);
                     mistake.ModifiedEventPublisher.CorrectionMistakeModified += ModifiedHandler;
@@ -647,7 +647,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                     int mergeIndex = mergedMistakes.IndexOf(word);
                     word.ModifiedEventPublisher.CorrectionMistakeModified += ModifiedHandler;
                     mergedMistakes[mergeIndex].AddMistake(mistake);
-                    keyValuePairs.Add(key, mergeIndex);
+                    sameMistakeTable.Add(key, mergeIndex);
                 }
             }
         }
@@ -659,15 +659,15 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         private void UpdateSameMistakeTable()
         {
             DocumentAssembly d = Globals.ThisAddIn.GetActiveDocumentAssembly();
-            keyValuePairs.Clear();
+            sameMistakeTable.Clear();
             for (int i = 0; i < SourceMistakes.Count; i++)
             {
                 CorrectionMistake mistake = SourceMistakes[i];
                 string key = GetSameMistakeKey(mistake);
-                if (!keyValuePairs.TryGetValue(key, out var index))
+                if (!sameMistakeTable.TryGetValue(key, out var index))
                 {
                     int mergeIndex = mergedMistakes.FindIndex(x => GetSameMistakeKey(x) == key);
-                    keyValuePairs.Add(key, mergeIndex);
+                    sameMistakeTable.Add(key, mergeIndex);
                 }
             }
         }
@@ -688,8 +688,8 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         /// <summary>
         /// The &amp;&amp; operators bind tighter than ||, so any mistake with IsShow set passes
         /// every non-selectPart filter, whatever its level or state. With selectPart set, IsShow is
-        /// required as well. A category id of 999 selects mistakes that are already corrected, and
-        /// every other id selects mistakes that are still uncorrected.
+        /// required as well. The Correction level selects mistakes that are already corrected, and
+        /// every other level selects mistakes that are still uncorrected.
         /// </summary>
         private Func<CorrectionMistake, bool> GetMistakeFilterLambda(bool selectPart)
         {
@@ -697,7 +697,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             if (!selectPart)
             {
                 //筛选出这一次渲染的错误以及置信度
-                if ((int)SelectedMistakeLevel.CategoryID != 999)
+                if (SelectedMistakeLevel.CategoryID != MistakeCategoryTypes.Correction)
                 {
                     if (SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.All)
                     {
@@ -716,7 +716,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             else
             {
                 //筛选出这一次渲染的错误以及置信度
-                if ((int)SelectedMistakeLevel.CategoryID != 999)
+                if (SelectedMistakeLevel.CategoryID != MistakeCategoryTypes.Correction)
                 {
                     if (SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.All)
                     {
@@ -748,9 +748,9 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         {
             if (model != null)
             {
-                // In the 999 view the action applies to corrected mistakes taken from the whole
+                // In the Correction view the action applies to corrected mistakes taken from the whole
                 // source list. In other views it applies to the shown, uncorrected rows.
-                bool isAll = (int)model.CategoryID == 999;
+                bool isAll = model.CategoryID == MistakeCategoryTypes.Correction;
                 List<CorrectionMistake> mistakes = GetMistakeList(findInSource: isAll, selectPart: true);
                 if (!isAll)
                 {
@@ -794,7 +794,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 d.ClearAllTextMarks();
 
                 //筛选出这一次渲染的错误
-                if ((int)SelectedMistakeLevel.CategoryID == 999)
+                if (SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.Correction)
                 {
                     SourceMistakes.ForEach(sm => sm.IsShow = false);
                     SourceMistakes.Where(x => x.IsCorrect && !x.IsPremium).ForEach(x => {
@@ -806,11 +806,11 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 {
                     // The type filter compares belongId as a string against the selected ability
                     // ids.
-                    mergedMistakes.Where(x => !x.IsCorrect && !x.IsPremium && selectedMistakeTypes.ToArray().Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
+                    mergedMistakes.Where(x => !x.IsCorrect && !x.IsPremium && selectedMistakeTypes.Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
                 }
                 else//根据级别修改时
                 {
-                    mergedMistakes.Where(x => !x.IsCorrect && x.Confidence == SelectedMistakeLevel.CategoryID && !x.IsPremium && selectedMistakeTypes.ToArray().Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
+                    mergedMistakes.Where(x => !x.IsCorrect && x.Confidence == SelectedMistakeLevel.CategoryID && !x.IsPremium && selectedMistakeTypes.Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
                 }
                 List<CorrectionMistake> preRenderMs = preRenderMistakes.Take(batchRenderLimit).ToList();
                 preRenderMs.ForEach(m => MistakeList.Add(m));
@@ -877,10 +877,9 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             {
                 mistakeLevelModifing = true;
                 SelectedMistakeLevel = model;
-                var view = Control as StandardCheckView;
-                // The 999 level turns the bulk button into revert-all. Every other level makes it
+                // The Correction level turns the bulk button into revert-all. Every other level makes it
                 // fix-all.
-                if ((int)model.CategoryID == 999)
+                if (model.CategoryID == MistakeCategoryTypes.Correction)
                 {
                     DealAllMistakeButtonText = (string)Application.Current.FindResource("ProofTaskCorrectionMistakeItemsRevocationAllTitle"); //修改按钮为恢复全部
                 }
@@ -898,7 +897,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 d.ClearAllTextMarks();
 
                 //筛选出这一次渲染的错误
-                if ((int)SelectedMistakeLevel.CategoryID == 999)
+                if (SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.Correction)
                 {
                     // The corrected view shows corrected, non-premium source mistakes one by one
                     // and not merged. Everything else is hidden first.
@@ -910,11 +909,11 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 }
                 else if (SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.All)
                 {
-                    mergedMistakes.Where(x => !x.IsCorrect && !x.IsPremium && selectedMistakeTypes.ToArray().Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
+                    mergedMistakes.Where(x => !x.IsCorrect && !x.IsPremium && selectedMistakeTypes.Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
                 }
                 else//根据级别修改时
                 {
-                    mergedMistakes.Where(x => !x.IsCorrect && x.Confidence == SelectedMistakeLevel.CategoryID && !x.IsPremium && selectedMistakeTypes.ToArray().Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
+                    mergedMistakes.Where(x => !x.IsCorrect && x.Confidence == SelectedMistakeLevel.CategoryID && !x.IsPremium && selectedMistakeTypes.Contains(x.Type.belongId.ToString())).ForEach(x => preRenderMistakes.Add(x));
                 }
                 List<CorrectionMistake> preRenderMs = preRenderMistakes.Take(batchRenderLimit).ToList();
                 preRenderMs.ForEach(m => MistakeList.Add(m));
@@ -1105,7 +1104,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                             parent.Selected = true;
                             CorrectionTypeModel previous = CorrectionType.FindById(parent.ParentId) ?? App.CorrectionType.FindById(parent.ParentId).Clone() as CorrectionTypeModel;
                             if (previous != null)
-                                for (; previous != null;)
+                                while (previous != null)
                                 {
                                     if (CorrectionType.FindById(parent.ParentId) != null && previous.FindByAbility(parent.SelfId) == null)
                                     {
@@ -1173,17 +1172,17 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                                 // the list reference changes when a new child is added.
                                 int countindex = MistakeTypes.FindIndex(a => a.main_id == mistakeType.main_id);
                                 List<MistakeTypeModel> list = MistakeTypes[countindex].list == null ? new List<MistakeTypeModel>() : MistakeTypes[countindex].list.ToList();
-                                var subite = list.Find(a => a.main_id == sub.main_id);
-                                if (subite == null)
+                                var subItem = list.Find(a => a.main_id == sub.main_id);
+                                if (subItem == null)
                                 {
                                     list.Add(addMis);
-                                    subite = addMis;
+                                    subItem = addMis;
                                     selectedMistakeTypes.Add(addMis.ability_ids.FirstOrDefault().ToString());
                                     MistakeTypes[countindex].list = list;
                                 }
                                 List<CorrectionMistake> correctionMistakes = new List<CorrectionMistake>();
                                 mistakes.ForEach(x => correctionMistakes.Add(x));
-                                subite.Mistakes = correctionMistakes;
+                                subItem.Mistakes = correctionMistakes;
                             }
 
                         }
@@ -1203,7 +1202,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         {
             DocumentAssembly d = Globals.ThisAddIn.GetActiveDocumentAssembly();
             bool isAll = false;
-            if (SelectedMistakeLevel != null && (int)SelectedMistakeLevel.CategoryID == 999)
+            if (SelectedMistakeLevel != null && SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.Correction)
             {
                 isAll = true;
             }
@@ -1218,7 +1217,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 string key = GetSameMistakeKey(mistake);
                 // The key points into mergedMistakes, so the mistake's own group is flagged; a key
                 // whose group has gone (-1) is skipped.
-                if (keyValuePairs.TryGetValue(key, out var index))
+                if (sameMistakeTable.TryGetValue(key, out var index))
                 {
                     if (index >= 0 && index < mergedMistakes.Count)
                     {
@@ -1275,7 +1274,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             alreadyRenderCount += ls.Count;
             DocumentAssembly d = Globals.ThisAddIn.GetActiveDocumentAssembly();
             bool isAll = false;
-            if (SelectedMistakeLevel != null && (int)SelectedMistakeLevel.CategoryID == 999)
+            if (SelectedMistakeLevel != null && SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.Correction)
             {
                 isAll = true;
             }
@@ -1287,7 +1286,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                 }
                 mistake.DispatchMarkMistake(SelectedMistakeLevel?.CategoryID ?? MistakeCategoryTypes.All, selectedMistakeTypes.ToArray(), isAll, d.Host);
                 string key = GetSameMistakeKey(mistake);
-                if (keyValuePairs.TryGetValue(key, out var mergeIndex))
+                if (sameMistakeTable.TryGetValue(key, out var mergeIndex))
                 {
                     if (mergeIndex >= 0 && mergeIndex < mergedMistakes.Count)
                     {
@@ -1334,21 +1333,20 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         protected override void ModifiedHandler(CorrectionMistake mistake, CorrectionMistakeModifiedEvents _event)
         {
             DocumentAssembly d = Globals.ThisAddIn.GetActiveDocumentAssembly();
-            CorrectionMistake mis = mistake;
-            string key = GetSameMistakeKey(mis);
+            string key = GetSameMistakeKey(mistake);
             // The end of the original range is read before the switch because a replacement can
             // change the range. Both the overlap fix for the next mistake and the final caret
             // position rely on this pre-change end.
             Range range = (Range)mistake.GetFirstRange();
             int end = range.End;
             int index = SourceMistakes.IndexOf(mistake);
-            keyValuePairs.TryGetValue(key, out var mergeIndex);
+            sameMistakeTable.TryGetValue(key, out var mergeIndex);
             try
             {
                 switch (_event)
                 {
                     case CorrectionMistakeModifiedEvents.FixMistake:
-                        if (keyValuePairs.TryGetValue(key, out mergeIndex))
+                        if (sameMistakeTable.TryGetValue(key, out mergeIndex))
                         {
                             if (mergedMistakes[mergeIndex].MistakeList.Count == 0)
                             {
@@ -1358,10 +1356,10 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                         }
                         break;
                     case CorrectionMistakeModifiedEvents.SelectedReplaceSuggestion:
-                        if (keyValuePairs.TryGetValue(key, out mergeIndex))
+                        if (sameMistakeTable.TryGetValue(key, out mergeIndex))
                         {
-                            mergedMistakes[mergeIndex].AddMistake(mis);
-                            mis.IsShow = false;
+                            mergedMistakes[mergeIndex].AddMistake(mistake);
+                            mistake.IsShow = false;
                             mergedMistakes[mergeIndex].SetIsCorrect();
                             mergedMistakes[mergeIndex].SetIsShow();
                         }
@@ -1370,18 +1368,18 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                         // mark is rebuilt so two marks do not overlap.
                         if (index + 1 < SourceMistakes.Count)
                         {
-                            CorrectionMistake m0 = SourceMistakes[index + 1];
-                            Range m0Range = (Range)m0.GetFirstRange();
-                            if (m0Range.Start <= end)
+                            CorrectionMistake nextMistake = SourceMistakes[index + 1];
+                            Range nextRange = (Range)nextMistake.GetFirstRange();
+                            if (nextRange.Start <= end)
                             {
-                                m0.UnmarkMistake();
-                                m0Range.SetRange(end, m0Range.End);
-                                m0.SetRanges(new Type[] { typeof(Range) }, new object[] { m0Range });
+                                nextMistake.UnmarkMistake();
+                                nextRange.SetRange(end, nextRange.End);
+                                nextMistake.SetRanges(new Type[] { typeof(Range) }, new object[] { nextRange });
                             }
                         }
                         break;
                     case CorrectionMistakeModifiedEvents.UnfixMistake:
-                        if (keyValuePairs.TryGetValue(key, out mergeIndex))
+                        if (sameMistakeTable.TryGetValue(key, out mergeIndex))
                         {
                             if (mergedMistakes[mergeIndex].MistakeList.Count == 0)
                             {
@@ -1396,11 +1394,11 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                     // key, its group leaves mergedMistakes so that no switch lists it again, and the
                     // key table is then rebuilt because the later groups have shifted.
                     case CorrectionMistakeModifiedEvents.SelectedIgnoreToNext:
-                        if (keyValuePairs.TryGetValue(key, out mergeIndex))
+                        if (sameMistakeTable.TryGetValue(key, out mergeIndex))
                         {
-                            mergedMistakes[mergeIndex].MistakeList.Remove(mis);
-                            SourceMistakes.Remove(mis);
-                            int count = SourceMistakes.ToList().Where(x => x.Type.id == mis.Type.id && x.Confidence == mis.Confidence && x.Word == mis.Word && (x.Suggestions.FirstOrDefault() == mis.Suggestions.FirstOrDefault())).Count();
+                            mergedMistakes[mergeIndex].MistakeList.Remove(mistake);
+                            SourceMistakes.Remove(mistake);
+                            int count = SourceMistakes.ToList().Where(x => x.Type.id == mistake.Type.id && x.Confidence == mistake.Confidence && x.Word == mistake.Word && (x.Suggestions.FirstOrDefault() == mistake.Suggestions.FirstOrDefault())).Count();
                             if (count == 0)
                             {
                                 MistakeList.Remove(MistakeList.FirstOrDefault(x => GetSameMistakeKey(x) == key));
@@ -1414,7 +1412,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                         // below do not run for it.
                         return;
                 }
-                AcceptRevision(mis.GetFirstRange(), d);
+                AcceptRevision(mistake.GetFirstRange(), d);
                 setTaskPanelStatusAndMessage();
                 Microsoft.Office.Interop.Word.Document doc = d.CurrentDocument;
                 // Collapsing the selection to the old end moves the caret past the handled text
@@ -1439,20 +1437,19 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             // is empty: no types found, no types selected, or nothing at the chosen level.
             if (SourceMistakes.Any())
             {
-                var SourceMistakesList = SourceMistakes.ToList();
-                var MistakeModify = SourceMistakesList.Where(x => x.IsShow);
-                List<CorrectionMistake> totalMistake = MistakeModify.ToList();
+                var sourceMistakesList = SourceMistakes.ToList();
+                List<CorrectionMistake> totalMistake = sourceMistakesList.Where(x => x.IsShow).ToList();
                 if (!totalMistake.Any())
                 {
                     if (allTypeCount == 0)
                     {
                         Message = "所选错误类型下暂无错误";
                     }
-                    else if (allTypeCount > 0 && SourceMistakesList.Where(x => selectedMistakeTypes.Contains(x.Type.belongId.ToString())).Count() == 0)
+                    else if (allTypeCount > 0 && sourceMistakesList.Where(x => selectedMistakeTypes.Contains(x.Type.belongId.ToString())).Count() == 0)
                     {
                         Message = "未选择错误类型";
                     }
-                    else if (SourceMistakesList.Where(x => x.Confidence == SelectedMistakeLevel.CategoryID && x.IsShow).Count() == 0)
+                    else if (sourceMistakesList.Where(x => x.Confidence == SelectedMistakeLevel.CategoryID && x.IsShow).Count() == 0)
                     {
                         Message = "所选错误级别暂无错误";
                     }
@@ -1485,7 +1482,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             int correctCount = 0;
             foreach (CorrectionMistake item in SourceMistakes)
             {
-                if (!item.IsCorrect && selectedMistakeTypes.ToList().Contains(item.Type.belongId.ToString()))
+                if (!item.IsCorrect && selectedMistakeTypes.Contains(item.Type.belongId.ToString()))
                 {
                     CorrectionCategoryModel ccm = MistakeLevels.ToList().Where(x => x.CategoryID == item.Confidence && x.IsEnabled).FirstOrDefault();
                     if (ccm == null)
@@ -1507,7 +1504,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         /// <returns></returns>
         protected override void CheckSelectIndex(out List<CorrectionMistake> totalMistake, out List<CorrectionMistake> shownMistakes, out CorrectionMistake checkedMistake)
         {
-            // In the 999 view indexes refer to SourceMistakes, and otherwise to MistakeList.
+            // In the Correction view indexes refer to SourceMistakes, and otherwise to MistakeList.
             // SelectIndex is clamped to the first or last shown mistake when it falls outside that
             // list.
             base.CheckSelectIndex(out totalMistake, out shownMistakes, out checkedMistake);
@@ -1515,9 +1512,9 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
             if (SelectedMistakeLevel != null && SourceMistakes != null && MistakeList != null)
             {
                 //筛选出这一次渲染的错误
-                shownMistakes = GetMistakeList(findInSource: (int)SelectedMistakeLevel.CategoryID == 999, selectPart: true);
-                totalMistake = (int)SelectedMistakeLevel.CategoryID == 999 ? SourceMistakes.ToList() : MistakeList.ToList();
-                checkedMistake = shownMistakes.Find(x => x.IsChecked == true) ?? null;
+                shownMistakes = GetMistakeList(findInSource: SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.Correction, selectPart: true);
+                totalMistake = SelectedMistakeLevel.CategoryID == MistakeCategoryTypes.Correction ? SourceMistakes.ToList() : MistakeList.ToList();
+                checkedMistake = shownMistakes.Find(x => x.IsChecked == true);
                 if (shownMistakes.Count == 0)
                 {
                     return;
@@ -1605,7 +1602,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
         /// </summary>
         public override bool SelectMistake(CorrectionMistake mistake, SelectMistakeSource source = SelectMistakeSource.Direct)
         {
-            bool istrue = false;
+            bool found = false;
             if (source == SelectMistakeSource.MouseClick && mistake != null)
             {
                 Word.Range range = mistake.GetFirstRange() as Word.Range;
@@ -1616,7 +1613,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                     if (correctionMistakeInList != null)
                     {
                         SelectIndex = MistakeList.IndexOf(correctionMistakeInList);
-                        istrue = true;
+                        found = true;
                     }
                     else
                     {
@@ -1628,7 +1625,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                             MistakeList.Clear();
                             int index = preRenderMistakes.IndexOf(correctionMistakeInPreList);
                             preRenderMistakes.Skip(index).Take(batchRenderLimit).ToList().ForEach(prm => MistakeList.Add(prm));
-                            istrue = true;
+                            found = true;
                             renderIndex = index;
                             alreadyRenderCount = MistakeList.Count;
                             RenderMistakes(MistakeList.ToList());
@@ -1640,7 +1637,7 @@ namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
                     }
                 }
             }
-            return istrue;
+            return found;
         }
         #endregion
     }
