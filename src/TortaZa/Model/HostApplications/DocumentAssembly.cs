@@ -205,13 +205,11 @@ namespace TortaZa.Model.HostApplications
         public void ShowTaskPanel(bool showPanel)
         {
             Log.Information(showPanel ? "Show task panel." : "Close task panel.");
-            var scaling = PrimaryScreen.WorkingArea;
-            var dpiDefin = PrimaryScreen.DpiX;
-            var dp = PrimaryScreen.DpiY;
+            var dpiX = PrimaryScreen.DpiX;
             // The width scales with DPI. For example, 144 DPI gives 1.5, and 490 becomes 735
             // pixels.
-            var screanRate = dpiDefin / 96.000;
-            var targetWidth = (int)(490 * screanRate);
+            var dpiScale = dpiX / 96.000;
+            var targetWidth = (int)(490 * dpiScale);
             if (TaskPanel == null)
             {
                 Proof = new ProofTaskPanelView();
@@ -346,13 +344,13 @@ namespace TortaZa.Model.HostApplications
             {
                 // Fallback: the word is searched within 10 characters on each side. For example,
                 // start 5 and word length 4 give 0 to 19, clamped to the document.
-                int GO_LRange = start - 10;
-                int GO_RRange = start + word.Length + 10;
-                if (GO_LRange < 0) GO_LRange = 0;
-                if (GO_RRange > CurrentDocument.Content.End) GO_RRange = CurrentDocument.Content.End;
+                int leftBound = start - 10;
+                int rightBound = start + word.Length + 10;
+                if (leftBound < 0) leftBound = 0;
+                if (rightBound > CurrentDocument.Content.End) rightBound = CurrentDocument.Content.End;
                 try
                 {
-                    range = CurrentDocument.Range(GO_LRange, GO_RRange);
+                    range = CurrentDocument.Range(leftBound, rightBound);
                     tempWord = GetRangeText(range);
                 }
                 catch (Exception e)
@@ -362,15 +360,14 @@ namespace TortaZa.Model.HostApplications
                 if (range != null)
                 {
                     // Finding the target range.
-                    int superIndex = GetRangeText(range).Length == 0 ? 0 : GetRangeText(range).IndexOf(word);
+                    int wordIndex = GetRangeText(range).Length == 0 ? 0 : GetRangeText(range).IndexOf(word);
                     // The word is not within the window: there is no range for it.
-                    if (superIndex < 0)
+                    if (wordIndex < 0)
                     {
                         return null;
                     }
-                    range.Start += superIndex;
+                    range.Start += wordIndex;
                     range.End = range.Start + word.Length;
-                    var ww = GetRangeText(range);
                 }
                 Log.Debug("Downgranding mistake {2}, between {0} and {1}",
                     range.Start,
@@ -429,7 +426,6 @@ namespace TortaZa.Model.HostApplications
                 var correctionIndex = mistake.Context.IndexOf(wordHtml);
                 range = CurrentDocument.Range(wordHtmlIndex + correctionIndex,
                     wordHtmlIndex + correctionIndex + mistake.PositionEnd - mistake.PositionStart);
-                var str = GetRangeText(range);
                 return range;
             }
 
@@ -534,9 +530,9 @@ namespace TortaZa.Model.HostApplications
                 // Only the first section of the polish text is sent.
                 string textSection = textSections[0];
                 var result = Service.PolishAsync(textSection, App.GetAppSpecialPath(AppdataResourceTypes.AMS, fileHash, "correction.json")).Result;
-                if (result is ApiResult && result != null && (result as ApiResult).code != HttpStatusCode.OK)
+                if (result != null && result.code != HttpStatusCode.OK)
                 {
-                    viewModle.CorrectMessage = (result as ApiResult).GetMessage();
+                    viewModle.CorrectMessage = result.GetMessage();
                     viewModle.CorrectStatus = TaskPanelStatusEum.Error;
                     return;
                 }
@@ -550,7 +546,7 @@ namespace TortaZa.Model.HostApplications
                     var taskId = correctResult.task_id;
                     viewModle.PolishTaskId = taskId;
                     var progressResult = PolishProgress(viewModle, cancellationToken);
-                    correctResult = progressResult != null ? progressResult : null;
+                    correctResult = progressResult;
                 }
                 if (correctResult != null && correctResult.code == HttpStatusCode.OK)
                 {
@@ -692,11 +688,9 @@ namespace TortaZa.Model.HostApplications
             string originArticle = selectionIsAll ? GetRangeText(CurrentDocument.Content) : GetRangeText(CurrentDocument.ActiveWindow.Selection.Range);
             CorrectionInformationEntity entity = App.CorrectionMistakeTemporary.FindName(CurrentDocument.FullName, HostProducts.Word) ?? new CorrectionInformationEntity() { FullPath = CurrentDocument.FullName, HostProduct = HostProducts.Word };
             string origin = originArticle;
-            string removeObsEffect = origin;
-            Log.Information("Removed unuseable section article: {0}", removeObsEffect);
+            Log.Information("Removed unuseable section article: {0}", origin);
             string article = HostHelper.ReplaceSpecialChars(originArticle, true);
-            string removeObsArt = article;
-            Log.Information("Removed unuseable section upload: {0}", removeObsArt);
+            Log.Information("Removed unuseable section upload: {0}", article);
             int endIndex = selectionIsAll ? CurrentDocument.Content.End : CurrentDocument.ActiveWindow.Selection.End;
             // 对于同时含有\r\f\v的因为替换成了\n，所以用此进行分割，保证文章片段和正文片段正确
             string[] splitMarks = new[]
@@ -708,7 +702,7 @@ namespace TortaZa.Model.HostApplications
                 "\u000C"
             };
             string[] articleParts = origin.Split(splitMarks, StringSplitOptions.None);
-            string[] txtReplaced = removeObsArt.Split('\n');
+            string[] txtReplaced = article.Split('\n');
             CorrectionDictionaryAbstract dictionary = entity?.CorrectionDictionary ?? App.CorrectionHostFactory.CreateCorrectionDictionary();
             if (entity.CorrectionDictionary != dictionary)
             {
@@ -748,7 +742,7 @@ namespace TortaZa.Model.HostApplications
                 var articleRange = CurrentDocument.Range(actuallyindex, articleEnd);
                 string tempTxt = GetRangeText(articleRange);
                 Log.Information("Text is {0}", tempTxt);
-                System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+                StringBuilder stringBuilder = new StringBuilder();
                 string lastStr = string.IsNullOrEmpty(tempTxt) ? "" : tempTxt.Last().ToString();
                 if (HostHelper.RemoveInvisibleCharas(tempTxt).Equals(upload_part) && (lastStr == "\r" || lastStr == "\r\u0007" || lastStr == "\u0007" || lastStr == "\u000C" || lastStr == "\u000B"))
                 {
@@ -987,7 +981,7 @@ namespace TortaZa.Model.HostApplications
 
             #region 获取图片公式
             // Formulas and images are collected only when the formula ability is requested.
-            if (Ability.Split(',').Contains(((int)Quadalor_Common.Definitions.MistakeTypeAbilities.公式).ToString()))
+            if (Ability.Split(',').Contains(((int)MistakeTypeAbilities.公式).ToString()))
             {
                 // AI-Math数据
                 foreach (OMath item in CurrentDocument.OMaths)
@@ -995,7 +989,6 @@ namespace TortaZa.Model.HostApplications
                     IsTaskCancled(cancellationToken);
                     try
                     {
-                        string rangeText = GetRangeText(item.Range);
                         // 检测是否公式
                         var formulaDetectResult = IsFormula(FormulaImageCorrectionSources.Word, item.Range);
                         if (formulaDetectResult)
@@ -1034,14 +1027,11 @@ namespace TortaZa.Model.HostApplications
                     }
                 }
                 // Shape数据
-                int shapesTotal = currentDocument.Shapes.Count;
                 foreach (Microsoft.Office.Interop.Word.Shape item in currentDocument.Shapes)
                 {
                     IsTaskCancled(cancellationToken);
                     try
                     {
-                        MsoShapeType msoShapeType = item.Type;
-                        MsoTriState msoTriState = item.Visible;
                         if (item.Visible == MsoTriState.msoTrue)
                         {
                             // For floating shapes, the position is taken from the anchor range.
@@ -1079,7 +1069,6 @@ namespace TortaZa.Model.HostApplications
                     }
                 }
                 // InlineShapes数据
-                int inlineshapesTotal = currentDocument.InlineShapes.Count;
                 foreach (InlineShape item in currentDocument.InlineShapes)
                 {
                     IsTaskCancled(cancellationToken);
@@ -1087,7 +1076,6 @@ namespace TortaZa.Model.HostApplications
                     {
                         if (!selectionIsAll && (item.Range.Start < CurrentDocument.ActiveWindow.Selection.Start || item.Range.End > CurrentDocument.ActiveWindow.Selection.End))
                             continue;
-                        string rangeText = GetRangeText(item.Range);
                         byte[] imgByteArr = (byte[])item.Range.EnhMetaFileBits;
                         // 生成图片
                         using MemoryStream memoryStream = new MemoryStream(imgByteArr);
@@ -1178,7 +1166,7 @@ namespace TortaZa.Model.HostApplications
             List<WordHeaderFooterAssembly> oHeaderFooters = new List<WordHeaderFooterAssembly>();
             WdEndnoteLocation oEndnoteLocation = CurrentDocument.Endnotes.Location;
             #region 获取尾注
-            if (Ability.Split(',').Contains(((int)Quadalor_Common.Definitions.MistakeTypeAbilities.注释).ToString()))
+            if (Ability.Split(',').Contains(((int)MistakeTypeAbilities.注释).ToString()))
             {
                 int index = 0;
                 int sectionIndex = 1, pageIndex = 1;
@@ -1295,7 +1283,7 @@ namespace TortaZa.Model.HostApplications
                 articleRange.SetRange(articleStart, articleEnd);
                 string tempTxt = GetRangeText(articleRange);
 
-                System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
+                StringBuilder stringBuilder = new StringBuilder();
                 string lastStr = string.IsNullOrEmpty(tempTxt) ? "" : tempTxt.Last().ToString();
                 // Fast path. The range text, without invisible characters, equals the upload part
                 // and ends in a paragraph or cell terminator. Every character is then visible and
@@ -1356,7 +1344,7 @@ namespace TortaZa.Model.HostApplications
                 }
                 var visibleChars = characters.Where(x => x.Visible).ToList();
                 #region 取得换页标记
-                var pageRefType = App.CorrectionType.FindById((int)Quadalor_Common.Definitions.MistakeTypeAbilities.标题文章处理);
+                var pageRefType = App.CorrectionType.FindById((int)MistakeTypeAbilities.标题文章处理);
                 if (pageRefType != null && pageRefType.Selected != false)
                 {
                     // Narrow to the visible characters only, so page detection ignores the hidden
@@ -1374,9 +1362,8 @@ namespace TortaZa.Model.HostApplications
                     string footnote = string.Empty;
                     string endnote = string.Empty;
                     stringBuilder.Clear();
-                    Range[] ranges = new Range[1];
                     // 二叉搜索法查询是否跨页
-                    ranges = BinaryTreeSplitPage(articleRange);
+                    Range[] ranges = BinaryTreeSplitPage(articleRange);
                     List<int> allPage = new List<int>();
                     // Take the page path when the paragraph spans pages or starts on a later page
                     // than the one being tracked, except for the final paragraph. The final
@@ -1388,7 +1375,7 @@ namespace TortaZa.Model.HostApplications
                         {
                             string text = GetRangeText(range);
                             // 如果段落跨页，单独处理后面的页的内容
-                            if (int.Parse(GetIndexPageNumber(range).ToString()) > int.Parse(pageNumber.ToString()))
+                            if (GetIndexPageNumber(range) > pageNumber)
                             {
                                 footnote_placeholder += DeployPagePlaceholder(oFootnotes, oEndnotes
                                 , oEndnoteLocation == WdEndnoteLocation.wdEndOfDocument ? WordNoteLocations.ArticleEnd : WordNoteLocations.PageFooter, range
@@ -1447,7 +1434,7 @@ namespace TortaZa.Model.HostApplications
                 }
                 #endregion
                 /*分词处理*/
-                var phoneticType = App.CorrectionType.FindByAbility((int)Quadalor_Common.Definitions.MistakeTypeAbilities.拼音校对);
+                var phoneticType = App.CorrectionType.FindByAbility((int)MistakeTypeAbilities.拼音校对);
                 if (phoneticType != null && phoneticType.Selected != false && upload_part.Contains("\u0015"))
                 {
                     articleRange.SetRange(articleStart, articleEnd);
@@ -1630,7 +1617,7 @@ namespace TortaZa.Model.HostApplications
                 int start = CorrectAllText ? 0 : CurrentDocument.ActiveWindow.Selection.Start;
                 string text = HostHelper.ReplaceSpecialChars(CorrectAllText ? CurrentDocument.Content.Text : CurrentDocument.ActiveWindow.Selection.Range.Text, true);
                 int totalLength = text.Length;
-                var correctTypeModel = App.CorrectionType.FindByAbility((int)Quadalor_Common.Definitions.MistakeTypeAbilities.最小化修改);
+                var correctTypeModel = App.CorrectionType.FindByAbility((int)MistakeTypeAbilities.最小化修改);
                 string minimal = string.Empty;
                 if (correctTypeModel != null)
                 {
@@ -1678,8 +1665,8 @@ namespace TortaZa.Model.HostApplications
                             // Index string built from the current segment number and the total
                             // expected at this point.
                             string index = DebugHelper.GetIndex(page, total);
-                            var result = Service.CorrectAsync(section.TextSegment, this.Ability, "", taskId, index, App.GetAppSpecialPath(AppdataResourceTypes.Fsc, fileHash, "correction.json"), currentDocument.FullName, minimal).Result as ApiResult;
-                            CorrectBriefResult correctResult = result == null ? null : result as CorrectBriefResult;
+                            var result = Service.CorrectAsync(section.TextSegment, this.Ability, "", taskId, index, App.GetAppSpecialPath(AppdataResourceTypes.Fsc, fileHash, "correction.json"), currentDocument.FullName, minimal).Result;
+                            CorrectBriefResult correctResult = result as CorrectBriefResult;
                             CorrectionDictionaryAbstract dictionary = App.CorrectionMistakeTemporary.FindName(CurrentDocument.FullName, HostProducts.Word)?.CorrectionDictionary;
                             if (correctResult != null && correctResult.code == HttpStatusCode.OK)
                             {
@@ -1764,15 +1751,15 @@ namespace TortaZa.Model.HostApplications
                             FakeProgressAsync(viewModel, viewModel.ProgressValue, 1, 1000, 80);
                         }
                     }
-                    var phoneticCorrectionType = App.CorrectionType.FindByAbility((int)Quadalor_Common.Definitions.MistakeTypeAbilities.拼音校对);
+                    var phoneticCorrectionType = App.CorrectionType.FindByAbility((int)MistakeTypeAbilities.拼音校对);
                     // A phonetic segment is checked only when the phonetic correction type is
                     // selected. It is dequeued either way, so the two queues stay in step.
                     if (phoneticSegments.TryDequeue(out string phoneticText) && phoneticCorrectionType != null && phoneticCorrectionType.Selected != false)
                     {
                         await Task.Run(() =>
                         {
-                            var result = Service.PhoneticCorrectAsync(phoneticText).Result as ApiResult;
-                            CorrectBriefResult correctResult = result == null ? null : result as CorrectBriefResult;
+                            var result = Service.PhoneticCorrectAsync(phoneticText).Result;
+                            CorrectBriefResult correctResult = result as CorrectBriefResult;
                             CorrectionDictionaryAbstract dictionary = App.CorrectionMistakeTemporary.FindName(CurrentDocument.FullName, HostProducts.Word)?.CorrectionDictionary;
                             if (correctResult != null && correctResult.code == HttpStatusCode.OK)
                             {
@@ -1831,8 +1818,8 @@ namespace TortaZa.Model.HostApplications
                         }
                     }
                 }
-                System.Threading.Tasks.Task formatResult = null;
-                System.Threading.Tasks.Task formulaResult = null;
+                Task formatResult = null;
+                Task formulaResult = null;
                 // Formula and format checks run only on the interior update branch.
                 if (App.Setting.Systemd.Publishment.UpdateBranch.GetValues<UpgradeBranches>() == UpgradeBranches.Interior)
                 {
@@ -1900,7 +1887,7 @@ namespace TortaZa.Model.HostApplications
                 // argument. That argument lands in ParamName, which is why ParamName is shown.
                 viewModel.Control.Dispatcher.Invoke(new Action(() =>
                 {
-                    ((System.Windows.Window)viewModel.Host).Close();
+                    viewModel.Host.Close();
                 }));
                 MessageBox.Show(ex.ParamName, App.Setting.Systemd.PackageName.Values, MessageBoxButton.OK);
             }
@@ -1930,7 +1917,7 @@ namespace TortaZa.Model.HostApplications
                 // 分段校验图片中文字, 遍历公式信息列表
                 Range currRange;
                 string[] ablities = Ability.Split(',');
-                if (ablities.Contains(((int)Quadalor_Common.Definitions.MistakeTypeAbilities.公式).ToString()))
+                if (ablities.Contains(((int)MistakeTypeAbilities.公式).ToString()))
                 {
                     for (int i = 0; i < entity.listFormulaCheckItemReqDTO.Count;)
                     {
@@ -1953,14 +1940,14 @@ namespace TortaZa.Model.HostApplications
                         var correctResult = Service.FormulaPictureCorrectAsync(partEntity).Result;
                         if (correctResult != null && correctResult.Count > 0)
                         {
-                            foreach (var correctionmMistake in correctResult)
+                            foreach (var correctionMistake in correctResult)
                             {
-                                if ((int)correctionmMistake.Type.id == (int)Quadalor_Common.Definitions.MistakeTypeAbilities.公式)
+                                if (correctionMistake.Type.id == (int)MistakeTypeAbilities.公式)
                                 {
                                     // The service returns the image hash in Context. Several
                                     // identical images share one hash, and all of them get the
                                     // mistake.
-                                    var tempSearchResults = entity.listFormulaCheckItemReqDTO.Where(x => x.hash == correctionmMistake.Context).GroupBy(x => x.hash);
+                                    var tempSearchResults = entity.listFormulaCheckItemReqDTO.Where(x => x.hash == correctionMistake.Context).GroupBy(x => x.hash);
                                     foreach (IGrouping<string, PictureFormulaCorrectionItemEntity> group in tempSearchResults)
                                     {
                                         var searchList = group.ToArray();
@@ -1976,18 +1963,18 @@ namespace TortaZa.Model.HostApplications
                                             if (isFormula)
                                             {
                                                 // 添加集合
-                                                WordFormulaCorrectionMistake formulaCorrectionMistake = correctionmMistake.Clone<WordFormulaCorrectionMistake>();
+                                                WordFormulaCorrectionMistake formulaCorrectionMistake = correctionMistake.Clone<WordFormulaCorrectionMistake>();
                                                 string fileHash = EncryptUtil.Sha128(currentDocument.FullName);
                                                 // 获取原始图片
                                                 formulaCorrectionMistake.FileHash = fileHash;
                                                 // Word and suggestion come as "A┃B". Only A is kept
                                                 // as the word.
-                                                string[] wordSplit = correctionmMistake.Word.Split(new char[] { '┃' });
+                                                string[] wordSplit = correctionMistake.Word.Split(new char[] { '┃' });
                                                 formulaCorrectionMistake.Word = wordSplit[0];
                                                 string tempFilePath = Path.Combine(App.AppPath, "Word\\Formula", fileHash, formulaCorrectionMistake.Context + "_Origin.jpg");
                                                 formulaCorrectionMistake.OriginalFormula = Images.LoadImage(tempFilePath);
                                                 // 公式类型新逻辑返回字符串`A┃B`结构，A为新格式公式，B为图片结构
-                                                string[] suggestSplit = correctionmMistake.Suggestions[0].Suggestion.Split(new char[] { '┃' });
+                                                string[] suggestSplit = correctionMistake.Suggestions[0].Suggestion.Split(new char[] { '┃' });
                                                 // If both halves of the suggestion are empty, there
                                                 // is no suggestion. The split must yield at least
                                                 // two parts.
@@ -2027,7 +2014,6 @@ namespace TortaZa.Model.HostApplications
             try
             {
                 CorrectionDictionaryAbstract dictionary = App.CorrectionMistakeTemporary.FindName(CurrentDocument.FullName, HostProducts.Word)?.CorrectionDictionary;
-                int d835Count = dictionary.Format.Count(x => x == 0xD835);
                 var text = dictionary.Format.Replace("\uD835", "").Replace('\u001E', '-');
                 var correctResult = Service.FormatCorrectAsync(text, Ability).Result;
                 // 要复位，
@@ -2094,7 +2080,7 @@ namespace TortaZa.Model.HostApplications
                                     var noteMistake = item.Clone<WordNoteCorrectionMistake>();
                                     int index = 0;
                                     noteMistake.pageNum = int.Parse(extends["pageNum"].ToString());
-                                    if ((int)noteMistake.Type.id == (int)Quadalor_Common.Definitions.MistakeTypeAbilities.脚注)
+                                    if (noteMistake.Type.id == (int)MistakeTypeAbilities.脚注)
                                     {
                                         foreach (Footnote note in CurrentDocument.Footnotes)
                                         {
@@ -2104,20 +2090,18 @@ namespace TortaZa.Model.HostApplications
                                             if (index == noteMistake.PositionStart)
                                             {
                                                 range = note.Range;
-                                                string noteText = GetRangeText(range);
                                                 break;
                                             }
                                             index++;
                                         }
                                     }
-                                    else if ((int)noteMistake.Type.id == (int)Quadalor_Common.Definitions.MistakeTypeAbilities.尾注)
+                                    else if (noteMistake.Type.id == (int)MistakeTypeAbilities.尾注)
                                     {
                                         foreach (Endnote note in CurrentDocument.Endnotes)
                                         {
                                             if (index == noteMistake.PositionStart)
                                             {
                                                 range = note.Range;
-                                                string noteText = GetRangeText(range);
                                                 break;
                                             }
                                             index++;
@@ -2163,9 +2147,6 @@ namespace TortaZa.Model.HostApplications
                             Log.Error("Format check position failed, mistake is {0}, orgin start at {1}, type is {2}.", item.Word, originStart, item.Type.id);
                             continue;
                         }
-                        range = null;
-                        mistake = null;
-                        extends = null;
                     }
                 }
                 Proof.ViewModel.Initialize(formatMistakes, false, CorrectionTaskPanelSubdivides.WordFormula);
@@ -2256,10 +2237,9 @@ namespace TortaZa.Model.HostApplications
             string footnote_placeholder = string.Empty;
             char[] viewCtrls = new char[] { '\u0007', '\r', '\u000B', '\u000C' };
             string text = GetRangeText(articleRange).Trim(viewCtrls);
-            bool isUploadPart = text == uploadPart;
 
             // 标题/正文页部分判断
-            WdOutlineLevel headerFooter = articleRange.ParagraphFormat.OutlineLevel;
+            WdOutlineLevel outlineLevel = articleRange.ParagraphFormat.OutlineLevel;
             ListParagraphs paragraphs = articleRange.ListParagraphs;
             // For list paragraphs, the list string becomes part of the chapter or marker. The loop
             // stops at the first paragraph that has one.
@@ -2270,9 +2250,9 @@ namespace TortaZa.Model.HostApplications
                     var element = paragraph.Range.ListFormat.ListString;
                     // Headings are those paragraphs whose outline level is neither body text nor
                     // that value. They become chapter placeholders.
-                    if (headerFooter != WdOutlineLevel.wdOutlineLevelBodyText && Quadalor_Common.Util.Converter.EnumToInt(headerFooter) != 9999999)
+                    if (outlineLevel != WdOutlineLevel.wdOutlineLevelBodyText && Converter.EnumToInt(outlineLevel) != 9999999)
                     {
-                        int level = Quadalor_Common.Util.Converter.EnumToInt(headerFooter);
+                        int level = Converter.EnumToInt(outlineLevel);
                         var pageMatch = articleRange.get_Information(WdInformation.wdActiveEndAdjustedPageNumber);
                         if (HostHelper.HasValidCharacters(uploadPart))
                         {
@@ -2294,9 +2274,9 @@ namespace TortaZa.Model.HostApplications
                     }
                 }
             }
-            else if (headerFooter != WdOutlineLevel.wdOutlineLevelBodyText && Quadalor_Common.Util.Converter.EnumToInt(headerFooter) != 9999999)
+            else if (outlineLevel != WdOutlineLevel.wdOutlineLevelBodyText && Converter.EnumToInt(outlineLevel) != 9999999)
             {
-                int level = Quadalor_Common.Util.Converter.EnumToInt(headerFooter);
+                int level = Converter.EnumToInt(outlineLevel);
                 var pageMatch = articleRange.get_Information(WdInformation.wdActiveEndAdjustedPageNumber);
                 if (HostHelper.HasValidCharacters(uploadPart))
                 {
@@ -2333,11 +2313,11 @@ namespace TortaZa.Model.HostApplications
                 {
                     // The Excel host takes the page of the article range. Other hosts take the
                     // page of the note text.
-                    string noteIndex = Host == AddinHost.Excel ? GetIndexPageNumber(note.ArticleRange).ToString() : GetIndexPageNumber(note.NoteRange).ToString();
+                    int noteIndex = Host == AddinHost.Excel ? GetIndexPageNumber(note.ArticleRange) : GetIndexPageNumber(note.NoteRange);
                     // Footnotes on pages before the current one are written out and removed from
                     // the list. This assumes the list is in page order, so each note is emitted
                     // once.
-                    if (int.Parse(noteIndex) < int.Parse(pagenumber.ToString()))
+                    if (noteIndex < pagenumber)
                     {
                         tempFootnote += GeneratePlaceHolder("{{Footnote|{0}&&{1}}}", new object[] { note.Article, note.Note }) + "\n";
                         lastNote = note;
@@ -2365,16 +2345,16 @@ namespace TortaZa.Model.HostApplications
                     int i = 0;
                     foreach (var note in endnotes)
                     {
-                        var noteIndex = GetIndexPageNumber(note.NoteRange).ToString();
-                        if (int.Parse(noteIndex) < int.Parse(pagenumber.ToString()))
+                        var noteIndex = GetIndexPageNumber(note.NoteRange);
+                        if (noteIndex < pagenumber)
                         {
                             tempEndnote += GeneratePlaceHolder("{{Endnote|{0}&&{1}}}", new object[] { note.Article, note.Note }) + "\n";
                             if (lastNote != null)
                             {
-                                var lastNoteIndex = GetIndexPageNumber(lastNote.NoteRange).ToString();
+                                var lastNoteIndex = GetIndexPageNumber(lastNote.NoteRange);
                                 // With page-footer endnotes, a page change between notes closes
                                 // the page that was being filled and opens the next.
-                                if (int.Parse(noteIndex) != int.Parse(lastNoteIndex))
+                                if (noteIndex != lastNoteIndex)
                                 {
                                     result += GeneratePlaceHolder("{{Endnotes}}") + tempEndnote + GeneratePlaceHolder("{{/Endnotes}}");
                                     tempEndnote = string.Empty;
@@ -2397,12 +2377,10 @@ namespace TortaZa.Model.HostApplications
                 {
                     // Endnotes at the document end are written only when the current page is the
                     // last page.
-                    if (int.Parse(pagenumber.ToString()) == int.Parse(GetIndexPageNumber(CurrentDocument.Content).ToString()))
+                    if (pagenumber == GetIndexPageNumber(CurrentDocument.Content))
                     {
                         foreach (var note in endnotes)
                         {
-                            var noteIndex = GetIndexPageNumber(note.NoteRange).ToString();
-                            var artNoteIndex = GetIndexPageNumber(note.ArticleRange).ToString();
                             tempEndnote += GeneratePlaceHolder("{{Endnote|{0}&&{1}}}", new object[] { note.Article, note.Note }) + "\n";
                         }
                     }
@@ -2437,11 +2415,11 @@ namespace TortaZa.Model.HostApplications
                 }
                 // Before the last page, the text follows the page markers. On the last page it
                 // goes in front of them.
-                if (int.Parse(pagenumber.ToString()) < globePageIndex)
+                if (pagenumber < globePageIndex)
                 {
                     result += lastArticlePart;
                 }
-                else if (int.Parse(pagenumber.ToString()) == globePageIndex)
+                else if (pagenumber == globePageIndex)
                 {
                     result = lastArticlePart + result;
                 }
@@ -2455,15 +2433,14 @@ namespace TortaZa.Model.HostApplications
         /// <returns></returns>
         private string DeployPageHead(Range range)
         {
-            string nuHead = GetRangeText(range);
             string placeholder = GeneratePlaceHolder("{{Page}}");
-            int sectionIndex = int.Parse(GetIndexSectionNumber(range).ToString());
+            int sectionIndex = GetIndexSectionNumber(range);
             Section section = currentDocument.Sections[sectionIndex];
             int strpage = GetPageNumber(range);
             int sectionpage = GetPageNumber(CurrentDocument.Range(section.Range.Start, section.Range.Start + 1));
             // The header is repeated only on odd pages other than the section's first page, when
             // odd and even headers differ and the host is Word.
-            if (strpage != sectionpage && (strpage) % 2 == 1 && section.PageSetup.OddAndEvenPagesHeaderFooter == ((int)MsoTriState.msoTrue) && Host == AddinHost.Word)
+            if (strpage != sectionpage && strpage % 2 == 1 && section.PageSetup.OddAndEvenPagesHeaderFooter == ((int)MsoTriState.msoTrue) && Host == AddinHost.Word)
             {
                 HeaderFooter header = section.Headers[WdHeaderFooterIndex.wdHeaderFooterPrimary];
                 string headTxt = GetRangeText(header.Range);
@@ -2475,7 +2452,6 @@ namespace TortaZa.Model.HostApplications
         private WordNoteAssembly GetNote(Range noteRange, Range reference, WdNoteNumberStyle numberingStyle, int index, NoteTypes noteType, int startingNumber)
         {
             Log.Information("GetNote 1");
-            int reffIndexStart = reference.Start;
             WordNoteAssembly note = new WordNoteAssembly(noteType);
             // The reference is widened by one character on each side, clamped to the document. If
             // that wider text is superscript, it becomes the article range.
@@ -2604,7 +2580,7 @@ namespace TortaZa.Model.HostApplications
                 int end = GetIndexPageNumber(binaryEndRange);
                 // The first character and the second half are on the same page only when the whole
                 // range is. If they differ, both halves are split further.
-                if (!start.ToString().Equals(end.ToString()))
+                if (start != end)
                 {
                     binaryStartRange.SetRange(fullRange.Start, split);
                     depth++;
@@ -2614,7 +2590,7 @@ namespace TortaZa.Model.HostApplications
                     end = GetIndexPageNumber(endRanges.First());
                     // Adjacent pieces on the same page are joined, so each returned range covers
                     // one page run.
-                    if (start.ToString().Equals(end.ToString()))
+                    if (start == end)
                     {
                         startRanges.Last().SetRange(startRanges.Last().Start, endRanges.First().End);
                         ranges.AddRange(startRanges);
@@ -2657,7 +2633,7 @@ namespace TortaZa.Model.HostApplications
                 Range end = currentDocument.Range(index, correctionCharactersEnd + 1);
                 int startIndex = GetIndexPageNumber(start);
                 int endIndex = GetIndexPageNumber(end);
-                if (!startIndex.ToString().Equals(endIndex.ToString()))
+                if (startIndex != endIndex)
                 {
                     start.SetRange(correctionCharactersStart, index);
                     depth++;
@@ -2701,7 +2677,7 @@ namespace TortaZa.Model.HostApplications
             {
                 '\r',
                 '\u0007',
-                (char)10, '\u000B',
+                '\n', '\u000B',
                 '\u000C'
             };
             #region 公式判断规则
@@ -3009,11 +2985,11 @@ namespace TortaZa.Model.HostApplications
             // The speed or accuracy mode is appended as one more ability.
             switch (App.Expectation)
             {
-                case Quadalor_Common.Definitions.HighAccuracyOrFullItem.Minute:
-                    abilities.Add(Quadalor_Common.Util.Converter.EnumToInt(Quadalor_Common.Definitions.MistakeTypeAbilities.高速模式));
+                case HighAccuracyOrFullItem.Minute:
+                    abilities.Add(Converter.EnumToInt(MistakeTypeAbilities.高速模式));
                     break;
-                case Quadalor_Common.Definitions.HighAccuracyOrFullItem.Overall:
-                    abilities.Add(Quadalor_Common.Util.Converter.EnumToInt(Quadalor_Common.Definitions.MistakeTypeAbilities.精准模式));
+                case HighAccuracyOrFullItem.Overall:
+                    abilities.Add(Converter.EnumToInt(MistakeTypeAbilities.精准模式));
                     break;
                 default:
                     break;
@@ -3029,11 +3005,11 @@ namespace TortaZa.Model.HostApplications
             string abilitiesToString = string.Empty;
             switch (App.Expectation)
             {
-                case Quadalor_Common.Definitions.HighAccuracyOrFullItem.Minute:
-                    abilities.Add(Quadalor_Common.Util.Converter.EnumToIntString(Quadalor_Common.Definitions.MistakeTypeAbilities.高速模式));
+                case HighAccuracyOrFullItem.Minute:
+                    abilities.Add(Converter.EnumToIntString(MistakeTypeAbilities.高速模式));
                     break;
-                case Quadalor_Common.Definitions.HighAccuracyOrFullItem.Overall:
-                    abilities.Add(Quadalor_Common.Util.Converter.EnumToIntString(Quadalor_Common.Definitions.MistakeTypeAbilities.精准模式));
+                case HighAccuracyOrFullItem.Overall:
+                    abilities.Add(Converter.EnumToIntString(MistakeTypeAbilities.精准模式));
                     break;
                 default:
                     break;
