@@ -31,10 +31,10 @@ namespace TortaZa.Views.Presentations.Page.Sys
             Size newSize = new Size(300, 90);
             // Fits the logo into a 300 by 90 box, using the scale that Images.CalculateScale
             // returns.
-            Size ss = Quadalor_Common.Util.Images.CalculateScale(oldSize, newSize);
+            Size scaledSize = Quadalor_Common.Util.Images.CalculateScale(oldSize, newSize);
             this.Logo.Source = image;
-            this.Logo.Height = ss.Height;
-            this.Logo.Width = ss.Width;
+            this.Logo.Height = scaledSize.Height;
+            this.Logo.Width = scaledSize.Width;
 
             List<string> items = new List<string>();
             items.Add(App.Setting.Systemd.ProductName.Values);

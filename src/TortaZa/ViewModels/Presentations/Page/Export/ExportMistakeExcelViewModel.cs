@@ -219,9 +219,9 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
             var itemList =
                 new List<ExportMistakeItem>();
 
-            foreach (var mis in mistakeList)
+            foreach (var mistake in mistakeList)
             {
-                itemList.Add(CreateItem(mis));
+                itemList.Add(CreateItem(mistake));
             }
 
             var fileName = Path.GetFileName(path);
@@ -248,33 +248,31 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
                         // This sets the protocol for every later ServicePointManager connection in
                         // the process, not just this request.
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                        HttpWebRequest myReq =(HttpWebRequest)HttpWebRequest.Create(url);
+                        HttpWebRequest request =(HttpWebRequest)HttpWebRequest.Create(url);
                         // The response and both streams are released when the block is left, on
                         // an error too.
-                        using HttpWebResponse myrp =(HttpWebResponse)myReq.GetResponse();
-                        long totalBytes = myrp.ContentLength;
-                        using Stream st = myrp.GetResponseStream();
-                        using Stream so = new FileStream(path, FileMode.Create);
+                        using HttpWebResponse webResponse =(HttpWebResponse)request.GetResponse();
+                        long totalBytes = webResponse.ContentLength;
+                        using Stream responseStream = webResponse.GetResponseStream();
+                        using Stream fileStream = new FileStream(path, FileMode.Create);
                         long totalDownloadedByte = 0;
-                        byte[] by = new byte[1024];
-                        int osize = st.Read(by, 0, by.Length);
-                        while (osize > 0)
+                        byte[] buffer = new byte[1024];
+                        int readSize = responseStream.Read(buffer, 0, buffer.Length);
+                        while (readSize > 0)
                         {
-                            totalDownloadedByte = osize + totalDownloadedByte;
+                            totalDownloadedByte = readSize + totalDownloadedByte;
                             // Pumps Windows Forms messages between chunks of the download.
                             System.Windows.Forms.Application.DoEvents();  
-                            so.Write(by, 0, osize);
-                            osize = st.Read(by, 0, by.Length);
+                            fileStream.Write(buffer, 0, readSize);
+                            readSize = responseStream.Read(buffer, 0, buffer.Length);
                             // Maps the downloaded share to 0–20 using long integer division, e.g.
                             // 512 of 1024 bytes gives 10, so progress is 90. Without a known
                             // length (-1 when chunked) it stays at 80.
                             var value = totalBytes > 0 ? (totalDownloadedByte* 20) / totalBytes : 0;
                             ProgressValue = 80 + value;
                         }
-                        so.Close();
-                        st.Close();
-                        myReq = null;
-                        by = null;
+                        fileStream.Close();
+                        responseStream.Close();
                     }
                     catch (Exception ex)
                     {
