@@ -31,7 +31,7 @@ namespace TortaZa.Views.Presentations.Page.Sys
             Size newSize = new Size(300, 90);
             // Fits the logo into a 300 by 90 box, using the scale that Images.CalculateScale
             // returns.
-            Size scaledSize = Quadalor_Common.Util.Images.CalculateScale(oldSize, newSize);
+            Size scaledSize = Images.CalculateScale(oldSize, newSize);
             this.Logo.Source = image;
             this.Logo.Height = scaledSize.Height;
             this.Logo.Width = scaledSize.Width;

@@ -27,7 +27,7 @@ using Application = System.Windows.Application;
 
 namespace TortaZa.ViewModels.Presentations.Page.TaskPanel.ProofTask
 {
-    public class StandardCheckViewModel : Quadalor_Common.Models.Corrections.ProofTaskSubOption, ICorrectionMistakeActor
+    public class StandardCheckViewModel : ProofTaskSubOption, ICorrectionMistakeActor
     {
         private CommandBase<CorrectionCategoryModel> correctAllTextCommand = new CommandBase<CorrectionCategoryModel>();
         private CommandBase popupMistakeTypeSelectorCommand = new CommandBase();
