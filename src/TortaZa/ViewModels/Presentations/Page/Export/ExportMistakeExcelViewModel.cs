@@ -170,12 +170,7 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
             }).ContinueWith(task =>
             {
                 Log.Error(task.Exception, "生成勘误表失败");
-                Message = "生成勘误表失败";
-                FailedImgVisible = Visibility.Visible;
-                ExportingImgVisible = Visibility.Collapsed;
-                ProgressVisible = Visibility.Collapsed;
-                MsgVisible = Visibility.Visible;
-                BtnVisible = Visibility.Visible;
+                ShowFailure("生成勘误表失败");
             }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
@@ -271,18 +266,11 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
                             var value = totalBytes > 0 ? (totalDownloadedByte* 20) / totalBytes : 0;
                             ProgressValue = 80 + value;
                         }
-                        fileStream.Close();
-                        responseStream.Close();
                     }
                     catch (Exception ex)
                     {
                         Log.Error(ex, "勘误表文件下载发生异常" + ex.Message);
-                        Message = "文件下载失败";
-                        ExportingImgVisible = Visibility.Collapsed;
-                        ProgressVisible = Visibility.Collapsed;
-                        FailedImgVisible = Visibility.Visible;
-                        MsgVisible = Visibility.Visible;
-                        BtnVisible = Visibility.Visible;
+                        ShowFailure("文件下载失败");
                         // Returns early because this branch already sets every visibility flag,
                         // and the shared tail below must not run.
                         return;
@@ -329,6 +317,19 @@ namespace TortaZa.ViewModels.Presentations.Page.Export
                 um_error_level = Converter.EnumToInt(mistake.Confidence)
             };
             return item;
+        }
+
+        /// <summary>
+        /// Swaps the progress view for the failure image, the message and the close button.
+        /// </summary>
+        private void ShowFailure(string message)
+        {
+            Message = message;
+            ExportingImgVisible = Visibility.Collapsed;
+            ProgressVisible = Visibility.Collapsed;
+            FailedImgVisible = Visibility.Visible;
+            MsgVisible = Visibility.Visible;
+            BtnVisible = Visibility.Visible;
         }
 
         private void DoClose()
